@@ -392,7 +392,7 @@ public class UIMng : MonoBehaviour, IObserver {
         NetworkMng.instance.OnServerRequest(Constant.ServerRequestType.GameMetaData, dataBuilder);
     }
 
-    void SetUserLogin(){
+    public void SetUserLogin(){
         WWWForm dataBuilder = new WWWForm();
 
         dataBuilder.AddField("user_id", SystemInfo.deviceUniqueIdentifier.GetHashCode().ToString());

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IAction
+{
+	void SetCallerObject(GameObject obj);
+	bool CallAction(Constant.ActionType action, float data);
+	void CallActionEx(Constant.ActionTypeEx action, int data);
+}

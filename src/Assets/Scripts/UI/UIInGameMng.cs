@@ -1,0 +1,183 @@
+using UnityEngine;
+
+public class UIInGameMng : MonoBehaviour, IObserver
+{
+	public UIMng mUiMng;
+	public UIInGameTempInventoryMng mUiInGameTempInventoryMng;
+	public UIInGameToastMessage mUiInGameToastMessage;
+	public UIBuffMng mUiBuffMng;
+	public UIPlayerGameFail mUiPlayerGameFail;
+
+	public GameObject mTempInventory;
+	public GameObject mFailPanel;
+	public GameObject mProgress;
+	public GameObject mBackSkillButton;
+	public GameObject mBtnAdvertPotion;
+	public GameObject[] mBattleSkillButton;
+	public GameObject[] mBattleSkillActive;
+	public GameObject[] mGradeIcon;
+	public GameObject[] mGradeIconOn;
+
+	public UIProgressBar mProgressBar;
+	public UILabel mGetItemCount;
+	public UILabel mBuffAttackCount;
+	public UILabel mBuffDefenseCount;
+	public UILabel mToastText;
+	public UILabel mRetryCountText;
+
+	float mRetryTime;
+
+	void Awake()
+	{
+		DataMng.instance.AddObserver(this);
+	}
+
+	void OnDestroy()
+	{
+		DataMng.instance.RemoveObserver(this);
+	}
+
+	void Start()
+	{
+		mTempInventory.SetActive(false);
+		mFailPanel.SetActive(false);
+		AdvertPotionActiveProc();
+		RefreshTempInvenInfo();
+		BuffUpdate();
+	}
+
+	void Update()
+	{
+		if (mFailPanel.activeSelf && mRetryTime > 0f)
+		{
+			mRetryTime -= Time.deltaTime;
+			mRetryCountText.text = Mathf.CeilToInt(mRetryTime).ToString();
+			if (mRetryTime <= 0f)
+			{
+				ComeBack();
+			}
+		}
+	}
+
+	public void OnNotify(Constant.DataEvent e)
+	{
+		if (e == Constant.DataEvent.Ingame_PlayerDie)
+		{
+			mFailPanel.SetActive(true);
+			RetryCountStart();
+		}
+	}
+
+	public void RetryCountStart()
+	{
+		mRetryTime = 10f;
+	}
+
+	public void ComeBack()
+	{
+		mUiMng.InGameEnd();
+	}
+
+	public void HideProgress()
+	{
+		mProgress.SetActive(false);
+	}
+
+	public void SetPlayerProgress(float progress)
+	{
+		mProgressBar.value = progress;
+	}
+
+	public void ResetProgress(int stepCount)
+	{
+		SetPlayerProgress(0f);
+		for (int i = 0; i < mGradeIconOn.Length; i++)
+		{
+			mGradeIconOn[i].SetActive(i < stepCount);
+		}
+	}
+
+	public void InitGradeIcon(int totalPortalCnt)
+	{
+		for (int i = 0; i < mGradeIcon.Length; i++)
+		{
+			mGradeIcon[i].SetActive(i < totalPortalCnt);
+		}
+		ResetProgress(0);
+	}
+
+	public void ShowToastMessage(int messageId)
+	{
+		mToastText.text = Constant.LoadLanguageText("Toast_" + messageId.ToString());
+		mToastText.gameObject.SetActive(true);
+		CancelInvoke("HideToastMessage");
+		Invoke("HideToastMessage", 2f);
+	}
+
+	public void ShowToastMessage(Constant.ToastMessageType toastMessageType, int level)
+	{
+		mUiInGameToastMessage.ShowToastMessage(toastMessageType, level);
+	}
+
+	void HideToastMessage()
+	{
+		mToastText.gameObject.SetActive(false);
+	}
+
+	public void BuffUpdate()
+	{
+		mBuffAttackCount.text = "x" + DataMng.instance.GetBuffAttack().ToString();
+		mBuffDefenseCount.text = "x" + DataMng.instance.GetBuffDefense().ToString();
+	}
+
+	public void OnActiveBattleSkill(int idx, bool activate)
+	{
+		mBattleSkillActive[idx].SetActive(activate);
+	}
+
+	public void ReactiveBackSkill()
+	{
+		mBackSkillButton.SetActive(true);
+	}
+
+	public void AdvertPotionActiveProc()
+	{
+		mBtnAdvertPotion.SetActive(UserdataContainer.instance.PlayerInfo.advert_flag == 1);
+	}
+
+	public void OnAdvertPotionProcComplete()
+	{
+		mUiMng.mTopInfoMng.PlayerInfoRefresh();
+	}
+
+	public void RefreshTempInvenInfo()
+	{
+		int getItemCount = 0;
+		for (int i = 0; i < UserdataContainer.instance.DropItemInfo.Count; i++)
+		{
+			if (UserdataContainer.instance.DropItemInfo[i].g_flag == 1)
+			{
+				getItemCount++;
+			}
+		}
+		mGetItemCount.text = "x" + getItemCount.ToString();
+
+		if (mTempInventory.activeSelf)
+		{
+			mUiInGameTempInventoryMng.OnTempInventoryRefresh();
+		}
+	}
+
+	public void OnOpenTempInventory()
+	{
+		SoundMng.instance.PlayEfx(Constant.SoundType.UIButton);
+		mTempInventory.SetActive(true);
+		mUiInGameTempInventoryMng.ShowTempInventory();
+	}
+
+	public void OnCloseTempInventory()
+	{
+		SoundMng.instance.PlayEfx(Constant.SoundType.UIButton);
+		mTempInventory.SetActive(false);
+	}
+}

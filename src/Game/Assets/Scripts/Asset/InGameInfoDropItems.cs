@@ -1,0 +1,7 @@
+public class InGameInfoDropItems
+{
+	public int tid;
+	public int id;
+	public int gid;
+	public int g_flag;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TutoCtrl : MonoBehaviour
+{
+	public void OnCloseDialogue()
+	{
+		Destroy(gameObject);
+	}
+}
