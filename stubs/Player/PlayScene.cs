@@ -1,0 +1,6 @@
+public static class PlayScene
+{
+	public static void Build()
+	{
+	}
+}
