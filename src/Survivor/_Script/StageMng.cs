@@ -148,7 +148,6 @@ public class StageMng : MonoBehaviour, IObserver
         {
             Destroy(gameObject);
         }
-        DontDestroyOnLoad(gameObject);
 
         DataMng.instance.AddObserver(this);
     }

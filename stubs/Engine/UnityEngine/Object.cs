@@ -31,6 +31,7 @@ namespace UnityEngine
 	{
 		internal List<Component> mCs = new List<Component>();
 		internal bool mSelf = true, mPh, mAsset, mKeep;
+		internal int mDepth;
 		public string tag = "Untagged";
 		public Transform transform { get; }
 		public GameObject() : this("New Game Object") { }
@@ -57,7 +58,7 @@ namespace UnityEngine
 			var c = (Component)Activator.CreateInstance(type);
 			c.gameObject = this;
 			mCs.Add(c);
-			Ser.Fill(c, false);
+			Ser.Fill(c, mPh && !activeInHierarchy && mDepth <= 2);
 			EngineHost.Up(c);
 			return c;
 		}

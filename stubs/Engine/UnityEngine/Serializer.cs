@@ -47,7 +47,8 @@ namespace UnityEngine
 				else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
 				{
 					bool game = t.Assembly != typeof(Object).Assembly;
-					v = (game ? Above(c, t) : null) ?? EngineHost.Kid(c.transform, f.Name, !game).AddComponent(t);
+					v = game ? Above(c, t) : null;
+					if (v == null) { var k = EngineHost.Kid(c.transform, f.Name, !game); k.mDepth = c.gameObject.mDepth + (game ? 1 : 0); v = k.AddComponent(t); }
 				}
 				if (v != null) f.SetValue(c, v);
 			}

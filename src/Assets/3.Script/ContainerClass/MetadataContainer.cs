@@ -7,7 +7,7 @@ public class MetadataContainer
 {
 	public static MetadataContainer instance = new MetadataContainer();
 
-	[XmlElement("result")]
+	[XmlElement("version_result")]
 	public int mServerResult;
 
 	[XmlElement("version_info")]

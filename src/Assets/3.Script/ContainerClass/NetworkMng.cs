@@ -1,4 +1,3 @@
-using System.Collections;
 using UnityEngine;
 
 public class NetworkMng : MonoBehaviour
@@ -15,30 +14,6 @@ public class NetworkMng : MonoBehaviour
 		DontDestroyOnLoad(gameObject);
 	}
 
-	void Start()
-	{
-		StartCoroutine(VersionCheck());
-	}
-
-	IEnumerator VersionCheck()
-	{
-		WWWForm mWWWForm = new WWWForm();
-		mWWWForm.AddField("version", Application.version);
-
-		WWW tWWW = new WWW(mVersionCheckUrl, mWWWForm);
-		yield return tWWW;
-
-		if (tWWW.error == null)
-		{
-			MetadataContainer.instance = MetadataContainer.LoadFromText(tWWW.text);
-			DataMng.instance.UpdateLoadingState(Constant.DataEvent.Version_Check_Finish);
-		}
-		else
-		{
-			DataMng.instance.UpdateLoadingState(Constant.DataEvent.Loading_Meta_Fail);
-		}
-	}
-
 	public void SetServerUrl(string url)
 	{
 		mServerUrl = url;
@@ -46,6 +21,6 @@ public class NetworkMng : MonoBehaviour
 
 	public void OnServerRequest(Constant.ServerRequestType mType, WWWForm mWWWForm)
 	{
-		StartCoroutine(UserdataContainer.ServerRequest(mServerUrl, mWWWForm, mType));
+		StartCoroutine(UserdataContainer.ServerRequest(mType == Constant.ServerRequestType.GameMetaData ? mVersionCheckUrl : mServerUrl + mType, mWWWForm, mType));
 	}
 }

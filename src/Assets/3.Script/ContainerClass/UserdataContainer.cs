@@ -68,6 +68,10 @@ public class UserdataContainer
             instance.mServerResult = ServerResult.LoadFromText(tWWW.text).GetServerResult();
             if (instance.mServerResult == 0)
             {
+                if (mType == Constant.ServerRequestType.GameMetaData)
+                {
+                    MetadataContainer.instance = MetadataContainer.LoadFromText(tWWW.text);
+                }
                 if (mType == Constant.ServerRequestType.UserLogin || mType == Constant.ServerRequestType.UserInfo ||
                     mType == Constant.ServerRequestType.GameStart || mType == Constant.ServerRequestType.GameEnd ||
                     mType == Constant.ServerRequestType.InventoryExtend || mType == Constant.ServerRequestType.ItemPurificatioGet ||
@@ -169,12 +173,14 @@ public class UserdataContainer
             else
             {
                 DataMng.instance.UpdateLoadingState(Constant.ServerStatus(mType, Constant.ServerConnStatus.Fail));
+                instance.mServerResult = 0;
             }
         }
         else
         {
             instance.mServerResult = -1;
             DataMng.instance.UpdateLoadingState(Constant.ServerStatus(mType, Constant.ServerConnStatus.Fail));
+            instance.mServerResult = 0;
         }
 
     }

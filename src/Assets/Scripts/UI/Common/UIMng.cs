@@ -180,6 +180,7 @@ public class UIMng : MonoBehaviour, IObserver {
 
                 //로딩 연출
                 OnLoading(Constant.LodingMode.Login, true);
+                SetMetaData();
                 break;
 
             case Constant.UiMode.MainLobby:
