@@ -13,11 +13,37 @@ public static class GameServer
 {
 	public static List<string> Log = new List<string>();
 
-	// request, form field, the element of the sample user it sets: "section/item[key=field]/element"
+	// request, form field (else a fixed value), the element of the sample user it sets: "section/item[key=field]/element"
 	static readonly string[,] sSets = {
 		{ "NickNameChange", "nickname", "player_info/name" },
 		{ "GameStart", "play_stage", "ingameinfo/st" },
 		{ "GameStart", "game_mode", "ingameinfo/gm" },
+		{ "itemEquip", "equip_state", "equips/equip[inven_id=equip_inven_no]/state" },
+		{ "itemEquip", "change_state", "equips/equip[inven_id=change_inven_no]/state" },
+		{ "itemEquip", "100", "equips/equip[inven_id=remove_inven_no]/state" },
+		{ "ComponuntEquip", "componunt_inven_no", "equips/equip[inven_id=inven_no]/component_id1" },
+		{ "ComponuntEquip", "0", "equips/equip[inven_id=componunt_inven_no]/state" },
+		{ "ComponuntRemove", "100", "equips/equip[inven_id=12]/state" },
+		{ "ComponuntRemove", "0", "equips/equip[inven_id=inven_no]/component_id1" },
+		{ "ComponuntRemove", "7500", "player_info/gold" },
+		{ "InventoryExtend", "45", "player_info/max_inven" },
+		{ "InventoryExtend", "150", "player_info/gem" },
+		{ "UserQuestComplete", "2", "qls/ql[qn=quest_no]/cf" },
+		{ "DailyDungeonReset", "1", "player_info/daily_dungeon_flag" },
+		{ "StageRewardGet", "5", "player_info/last_get_stage_clear_reward" },
+		{ "OptionChange", "select_opt", "equips/equip[inven_id=inven_no]/change_option" },
+		{ "OptionChange", "0.08", "equips/equip[inven_id=inven_no]/option_val3" },
+		{ "OptionChange", "11000", "player_info/gold" },
+		{ "ItemUpgrade", "4", "equips/equip[inven_id=inven_no]/level" },
+		{ "ItemUpgrade", "180", "equips/equip[inven_id=inven_no]/option_val1" },
+		{ "ItemPurification", "slot_no", "equips/equip[inven_id=inven_no]/state" },
+		{ "ItemPurificatioGet", "100", "equips/equip[inven_id=inven_no]/state" },
+		{ "ItemPurificatioGet", "0", "equips/equip[inven_id=inven_no]/identify" },
+		{ "CashPurchaseStart", "shop_no", "iap/sid" },
+		{ "ShopRefresh", "300", "player_info/gem" },
+		{ "UserSkillManage", "2", "skills/skill[skill_no=skill_no]/skill_level" },
+		{ "UserSkillEquip", "0", "skills/skill[skill_no=remove_skill_no]/equip_slot" },
+		{ "UserSkillEquip", "equip_slot", "skills/skill[skill_no=equip_skill_no]/equip_slot" },
 	};
 
 	static readonly string sDir = Path.Combine(AppContext.BaseDirectory, "Data");
@@ -52,8 +78,8 @@ public static class GameServer
 		lock (Log) Log.Add(line);
 		Console.Error.WriteLine("server: " + line);
 		for (int i = 0; i < sSets.GetLength(0); i++)
-			if (sSets[i, 0] == name) foreach (var e in Find(sSets[i, 2], form)) e.Value = form[sSets[i, 1]];
-		string path = Path.Combine(sDir, name + ".xml");
+			if (sSets[i, 0] == name) foreach (var e in Find(sSets[i, 2], form)) e.Value = form[sSets[i, 1]] ?? sSets[i, 1];
+		string path = form.AllKeys.Select(k => Path.Combine(sDir, name + "." + k + "=" + form[k] + ".xml")).FirstOrDefault(File.Exists) ?? Path.Combine(sDir, name + ".xml");
 		if (!File.Exists(path))
 		{
 			Console.Error.WriteLine("server: no Data/" + name + ".xml");
@@ -74,7 +100,7 @@ public static class GameServer
 		{
 			var p = step.Split('[', '=', ']');
 			at = at.Elements(p[0]);
-			if (p.Length > 1) at = at.Where(e => (string)e.Element(p[1]) == form[p[2]]);
+			if (p.Length > 1) at = at.Where(e => (string)e.Element(p[1]) == (form[p[2]] ?? p[2]));
 		}
 		return at.ToList();
 	}

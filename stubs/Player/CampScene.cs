@@ -5,6 +5,9 @@ public static class CampScene
 {
 	public static void Build()
 	{
+		InventoryPrefab.Build();
+		LobbyPrefab.Build();
+		ShopPrefab.Build();
 		var cam = new GameObject("Main Camera") { tag = "MainCamera" };
 		cam.transform.localPosition = new Vector3(0f, 0f, -10f);
 		cam.AddComponent<Camera>();

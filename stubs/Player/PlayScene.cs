@@ -5,6 +5,7 @@ public static class PlayScene
 {
 	public static void Build()
 	{
+		InventoryPrefab.Build();
 		Prefabs();
 		GameObject cam = new GameObject("Main Camera") { tag = "MainCamera" };
 		cam.transform.position = new Vector3(0f, 0f, -10f);
@@ -30,45 +31,41 @@ public static class PlayScene
 	// What the prefabs hold beyond a blank placeholder: arrays, parts that run by themselves, children found by name.
 	static void Prefabs()
 	{
-		GameObject player = Resources.Load<GameObject>("Player");
-		PlayerCtrl playerCtrl = player.GetComponent<PlayerCtrl>();
-		if (playerCtrl.BuffTransArr.Length > 0) return;
-		playerCtrl.BuffTransArr = new[] { Part(player, "Buff0").transform, Part(player, "Buff1").transform, Part(player, "Buff2").transform };
+		PlayerCtrl player = Resources.Load<GameObject>("Player").GetComponent<PlayerCtrl>();
+		if (player.BuffTransArr.Length > 0) return;
+		player.BuffTransArr = new[] { Part(player.gameObject, "Buff0").transform, Part(player.gameObject, "Buff1").transform, Part(player.gameObject, "Buff2").transform };
 
 		Resources.Load<GameObject>("UIPrologue").GetComponent<UIPrologueMng>();
+		foreach (string dialogue in new[] { "TutorialDialogue", "TutorialDialogue01", "TutorialDialogue02", "TutorialDialogue03", "TutorialDialogue04", "TutorialDialogue05" })
+			Resources.Load<GameObject>(dialogue).GetComponent<TutoCtrl>();
 
-		GameObject hud = Resources.Load<GameObject>("UIInGame");
-		UIInGameMng inGame = hud.GetComponent<UIInGameMng>();
-		inGame.mBattleSkillButton = new GameObject[2];
-		inGame.mBattleSkillActive = new GameObject[2];
+		UIInGameMng hud = Resources.Load<GameObject>("UIInGame").GetComponent<UIInGameMng>();
+		hud.mBattleSkillButton = new GameObject[2];
+		hud.mBattleSkillActive = new GameObject[2];
 		for (int i = 0; i < 2; i++)
 		{
-			inGame.mBattleSkillButton[i] = Part(hud, "BtnBattleSkill" + i);
-			inGame.mBattleSkillActive[i] = Part(inGame.mBattleSkillButton[i], "Active");
+			hud.mBattleSkillButton[i] = Part(hud.gameObject, "BtnBattleSkill" + i);
+			hud.mBattleSkillActive[i] = Part(hud.mBattleSkillButton[i], "Active");
 		}
-		inGame.mGradeIcon = new GameObject[4];
-		inGame.mGradeIconOn = new GameObject[4];
+		hud.mGradeIcon = new GameObject[4];
+		hud.mGradeIconOn = new GameObject[4];
 		for (int i = 0; i < 4; i++)
 		{
-			inGame.mGradeIcon[i] = Part(hud, "GradeIcon" + i);
-			inGame.mGradeIconOn[i] = Part(inGame.mGradeIcon[i], "On");
+			hud.mGradeIcon[i] = Part(hud.gameObject, "GradeIcon" + i);
+			hud.mGradeIconOn[i] = Part(hud.mGradeIcon[i], "On");
 		}
-		inGame.mBtnAdvertPotion = Part(hud, "Btn_AdHeart");
-		Part(hud, "BtnTempInventory");
-		Part(hud, "GetItemInfo");
-		inGame.mUiBuffMng = Part(hud, "Buff").AddComponent<UIBuffMng>();
-		inGame.mUiInGameToastMessage = Part(hud, "ToastMessage").AddComponent<UIInGameToastMessage>();
-		inGame.mFailPanel = Part(hud, "FailPanel");
-		inGame.mUiPlayerGameFail = inGame.mFailPanel.AddComponent<UIPlayerGameFail>();
-		inGame.mTempInventory = Part(hud, "TempInventory");
-		inGame.mUiInGameTempInventoryMng = inGame.mTempInventory.AddComponent<UIInGameTempInventoryMng>();
+		Part(hud.gameObject, "BtnTempInventory");
+		Part(hud.gameObject, "GetItemInfo");
+		hud.mBtnAdvertPotion.name = "Btn_AdHeart";
+		hud.mUiPlayerGameFail.transform.SetParent(hud.mFailPanel.transform, false);
+		hud.mUiInGameTempInventoryMng.transform.SetParent(hud.mTempInventory.transform, false);
+		foreach (Component part in new Component[] { hud.mUiBuffMng, hud.mUiInGameToastMessage, hud.mUiPlayerGameFail, hud.mUiInGameTempInventoryMng })
+			part.gameObject.SetActive(true);
 
-		GameObject top = Resources.Load<GameObject>("UITopInfo");
-		UITopInfoMng topInfo = top.GetComponent<UITopInfoMng>();
-		Part(top, "BtnInventory");
-		topInfo.mInGameInfo = Part(top, "InGameInfo");
-		Part(topInfo.mInGameInfo, "InGameKeyUI");
-		Part(topInfo.mInGameInfo, "BtnPosion");
+		UITopInfoMng top = Resources.Load<GameObject>("UITopInfo").GetComponent<UITopInfoMng>();
+		Part(top.gameObject, "BtnInventory");
+		Part(top.mInGameInfo, "InGameKeyUI");
+		Part(top.mInGameInfo, "BtnPosion");
 	}
 
 	static GameObject Part(GameObject parent, string name)

@@ -53,13 +53,14 @@ public static class Program
 		{
 			case "tap":
 				var cm = w[1].Split('.');
-				var c = Roots.SelectMany(g => g.GetComponentsInChildren<MonoBehaviour>()).FirstOrDefault(b => b.GetType().Name == cm[0] && b.enabled);
+				var on = cm[0].Split('/');
+				var c = Roots.SelectMany(g => g.GetComponentsInChildren<MonoBehaviour>()).FirstOrDefault(b => b.GetType().Name == on[^1] && b.enabled && (on.Length == 1 || b.name == on[0]));
 				if (c == null) return "no active " + cm[0] + "\n";
 				var m = c.GetType().GetMethods().FirstOrDefault(x => x.Name == cm[1] && x.GetParameters().Length == w.Length - 2);
 				if (m == null) return "no method " + w[1] + "\n";
 				var p = m.GetParameters().Select(x => x.ParameterType).ToArray();
 				var a = w.Length > 2 ? w[2].Trim('"') : null;
-				try { m.Invoke(c, p.Length == 0 ? null : new[] { p[0].IsEnum ? Enum.Parse(p[0], a) : Convert.ChangeType(a, p[0], System.Globalization.CultureInfo.InvariantCulture) }); }
+				try { m.Invoke(c, p.Length == 0 ? null : new[] { p[0] == typeof(GameObject) ? c.transform.Find(a).gameObject : p[0].IsEnum ? Enum.Parse(p[0], a) : Convert.ChangeType(a, p[0], System.Globalization.CultureInfo.InvariantCulture) }); }
 				catch (Exception x) { return (x.InnerException ?? x).Message + "\n"; }
 				EngineHost.Frame();
 				return "";
@@ -72,11 +73,11 @@ public static class Program
 				return "";
 			case "show":
 				var s = new StringBuilder();
-				var cs = Roots.SelectMany(g => g.GetComponentsInChildren<MonoBehaviour>()).ToLookup(b => b.gameObject);
+				var cs = Roots.SelectMany(g => g.GetComponentsInChildren<MonoBehaviour>()).Where(b => b.enabled).ToLookup(b => b.gameObject);
 				foreach (var g in Roots) Show(g.transform, 0, s, cs);
 				return s.ToString();
 		}
-		return "commands: tap <Component>.<Method> [arg], key <KeyCode>, wait <seconds>, show, quit\n";
+		return "commands: tap [<Object>/]<Component>.<Method> [arg], key <KeyCode>, wait <seconds>, show, quit\n";
 	}
 
 	static GameObject[] Roots { get { return EngineHost.Objects.Where(g => g.transform.parent == null && g.activeSelf).ToArray(); } }

@@ -28,7 +28,7 @@ public class StageTests
 		SceneManager.LoadScene("play");
 	}
 
-	// Level art a test gives the blank prefabs: a tile the sensors stand on (tagged as MapCtrl or the start tiles tag it).
+	// Level art a test gives a blank prefab: a tile the player's sensors can stand on.
 	static GameObject Tile(string prefab, float x, float y, string name = "World", string tag = "Tile")
 	{
 		GameObject t = new GameObject(name) { tag = tag };
@@ -54,6 +54,27 @@ public class StageTests
 		Stage.Player.InputDown(direction);
 		Stage.Player.InputUp(direction);
 		EngineHost.Run(seconds);
+	}
+
+	// The steps the player's arrivals count, as PlayerCtrl adds them.
+	static void Steps(int count)
+	{
+		for (int i = 0; i < count; i++) DataMng.instance.AddSteps(1);
+	}
+
+	[Fact]
+	public void TheCampsStageChoiceEntersPlayThroughGameStart()
+	{
+		Program.Boot();
+		Program.Run("wait 5");
+		TitleTests.Find<UIMng>().mMainLobbyMng.OnInGameSetting(2, 0);
+		Program.Run("wait 6");
+
+		Assert.Contains("GameStart game_mode=1 play_stage=2 boss_summon_level=0 user_no=1001 login_token=sample-token", GameServer.Log);
+		Assert.Equal("play", SceneManager.GetActiveScene().name);
+		Assert.Equal(2, Stage.GetStageNum());
+		Assert.Equal(9, Stage.MonsterMinId);
+		Assert.Contains("mHpText \"320 / 320\"", Program.Run("show"));
 	}
 
 	[Theory]
@@ -176,12 +197,12 @@ public class StageTests
 		DataMng.instance.SetIsBattle(true);
 		EngineHost.Run(1f);
 		Assert.Equal(4.5f, cam.orthographicSize, 3);
-		for (int i = 0; i < StageMng.STEP_TO_PORTAL + DataMng.LightSteps[2]; i++) DataMng.instance.AddSteps(1);
+		Steps(StageMng.STEP_TO_PORTAL + DataMng.LightSteps[2]);
 		EngineHost.Run(4f);
 		Assert.Equal(5f, cam.orthographicSize, 3);
 		Assert.True(Stage.Spotlight.enabled);
 		Assert.True(loop.GetComponent<Light>().enabled);
-		for (int i = 0; i < 3; i++) DataMng.instance.AddSteps(1);
+		Steps(3);
 		EngineHost.Run(4f);
 		Assert.True(light.intensity < 0.3f);
 	}
@@ -204,15 +225,16 @@ public class StageTests
 		Walk(1, 1.1f);
 		Assert.False(first);
 		Walk(1, 1.1f);
+		GameObject third = EngineHost.Objects.First(g => g.name == "TutorialDialogue03(Clone)");
 		Walk(1, 1.1f);
 		Assert.Equal(4, DataMng.instance.GetSteps());
-		Assert.True(EngineHost.Objects.First(g => g.name == "TutorialTiles(Clone)").activeSelf);
+		Assert.False(third);
 	}
 
 	[Fact]
 	public void APotionHealsOnlyWhenHurtAndWhileThereArePotions()
 	{
-		Play(potion: 1);
+		Play();
 		EngineHost.Run(4.5f);
 
 		Stage.PlayerUI.OnUsePotion();
@@ -247,11 +269,10 @@ public class StageTests
 		EngineHost.Run(4f);
 		Assert.Equal("camp_new", SceneManager.GetActiveScene().name);
 		Assert.False(StageMng.instance);
-	}
 
-	static void Steps(int count)
-	{
-		for (int i = 0; i < count; i++) DataMng.instance.AddSteps(1);
+		SceneManager.LoadScene("play");
+		EngineHost.Run(1f);
+		Assert.True(Stage.Player);
 	}
 
 	[Fact]

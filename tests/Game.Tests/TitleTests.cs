@@ -27,7 +27,7 @@ public class TitleTests
 		Program.Boot();
 		Program.Run("wait 1");
 		Assert.Equal("Aria", UserdataContainer.instance.PlayerInfo.name);
-		Assert.Equal(12, UserdataContainer.instance.Equip.Count);
+		Assert.Equal(15, UserdataContainer.instance.Equip.Count);
 		Assert.Equal(320f, DataMng.instance.GetPlayerOptions()[(int)Constant.Options.MaxHp]);
 		Assert.Equal(31f, DataMng.instance.GetPlayerOptions()[(int)Constant.Options.MinDmg]);
 	}

@@ -238,8 +238,11 @@ public static class Constant
 		return DataEvent.None;
 	}
 
+	static readonly string[] LANGUAGES = { "", "Korean", "English", "Japanese", "Chinese", "Taiwanese", "Spanish", "Vietnamese", "Thai" };
+
 	public static string LoadLanguageText(string key)
 	{
+		Localization.language = LANGUAGES[DataMng.instance.GetUseLanguage()];
 		return Localization.Get(key);
 	}
 

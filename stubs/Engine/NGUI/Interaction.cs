@@ -78,8 +78,9 @@ public class UIWrapContent : MonoBehaviour
 		{
 			var t = mChildren[i];
 			int real = Mathf.FloorToInt(t.localPosition.y / itemSize + .5f);
-			if (minIndex == maxIndex || minIndex <= real && real <= maxIndex) Init(t, i);
-			else if (cullContent) t.gameObject.SetActive(false);
+			bool on = minIndex == maxIndex || minIndex <= real && real <= maxIndex;
+			if (cullContent) t.gameObject.SetActive(on);
+			if (on) Init(t, i);
 		}
 	}
 

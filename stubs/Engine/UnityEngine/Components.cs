@@ -88,7 +88,7 @@ namespace UnityEngine
 		float mFrom;
 		public RuntimeAnimatorController runtimeAnimatorController { get { return mCtrl; } set { mCtrl = value; mFrom = Time.time; } }
 		void OnEnable() { mFrom = Time.time; }
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { normalizedTime = Time.time - mFrom }; }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { normalizedTime = isActiveAndEnabled ? Time.time - mFrom : 0f }; }
 	}
 
 	public class AudioClip : Object { }

@@ -85,7 +85,6 @@ public class AnotherSkinCtrl : MonoBehaviour
 
 				if (MetadataContainer.instance.EquipMetas [equip.id].type.Equals (2)) {
 					string attachName = MetadataContainer.instance.EquipMetas [equip.id].img_name;
-                        DataMng.instance.SetIsTwohand(true);
 					// attachName -> Two_Sword
 					AddSkinEntries (mySkeletonData.FindSkin (attachName), mySkin);
 
@@ -100,7 +99,6 @@ public class AnotherSkinCtrl : MonoBehaviour
 					if (MetadataContainer.instance.EquipMetas [equip.id].type.Equals (1)) {
 						string attachName = MetadataContainer.instance.EquipMetas [equip.id].img_name;
 						string fullName = "Left_" + attachName;
-							DataMng.instance.SetIsBothhand(true);
 							// fullName -> Left_Sword
 							AddSkinEntries (mySkeletonData.FindSkin (fullName), mySkin);
 

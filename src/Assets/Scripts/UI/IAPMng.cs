@@ -1,6 +1,7 @@
 using UnityEngine;
+using UnityEngine.Purchasing;
 
-public class IAPMng : MonoBehaviour
+public class IAPMng : MonoBehaviour, IStoreListener
 {
 	public GameObject mLoadingPanel;
 
@@ -21,5 +22,27 @@ public class IAPMng : MonoBehaviour
 	{
 		mIsLoading = true;
 		mLoadingPanel.SetActive(true);
+		UnityPurchasing.InitiatePurchase(this, productId);
+	}
+
+	public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
+	{
+		HideLoadingPanel();
+		UserCashItemPurchaseInfo info = UserdataContainer.instance.CashPurchaseInfo;
+		info.receipt_str = e.purchasedProduct.receipt;
+		WWWForm form = new WWWForm();
+		form.AddField("shop_no", info.shop_no);
+		form.AddField("receipt_no", info.receipt_no);
+		form.AddField("receipt", info.receipt_str);
+		NetworkMng.instance.OnServerRequest(Constant.ServerRequestType.ShopPurchase, form);
+		return PurchaseProcessingResult.Complete;
+	}
+
+	public void OnPurchaseFailed(Product product, PurchaseFailureReason reason)
+	{
+		HideLoadingPanel();
+		UIMng uiMng = transform.parent.GetComponentInChildren<UIMng>();
+		uiMng.OnLoading(Constant.LodingMode.ServerConnect, false);
+		uiMng.OnPopUpOpen(38, Constant.DataEvent.None, Constant.MoneyType.None, 0);
 	}
 }

@@ -119,6 +119,7 @@ public class UIInventoryMng : MonoBehaviour
         if (mInventoryMode == Constant.InventoryMode.InventoryMode)
         {
             mInventoryTab = Constant.InventoryTab.All;
+            TabChangeRefresh();
         }
         else
         {
@@ -264,6 +265,7 @@ public class UIInventoryMng : MonoBehaviour
             mPlayerEquipAreaStateInfo.SetActive(false);
             mMaterialSlotInfo.SetActive(false);
             mInventoryTab = Constant.InventoryTab.NonEquipItem;
+            mUiMng.DecompositionSelectItem(-mDecompositionInfo.Count);
             mDecompositionInfo.Clear();
         }
         else
@@ -393,9 +395,9 @@ public class UIInventoryMng : MonoBehaviour
                 else if (mItemSort == Constant.ItemSort.Recent)
                 {
                     if (A.state * stateWeight + A.identify * identifyWeight 
-                        + A.inven_id/invenWeight > B.state * stateWeight + B.identify * identifyWeight + B.inven_id/invenWeight) return 1;
+                        + (double)A.inven_id/invenWeight > B.state * stateWeight + B.identify * identifyWeight + (double)B.inven_id/invenWeight) return 1;
                     if (A.state * stateWeight + A.identify * identifyWeight 
-                        + A.inven_id/invenWeight < B.state * stateWeight + B.identify * identifyWeight + B.inven_id/invenWeight) return - 1;
+                        + (double)A.inven_id/invenWeight < B.state * stateWeight + B.identify * identifyWeight + (double)B.inven_id/invenWeight) return - 1;
                     else return 0;
                 }
                 else
@@ -1084,8 +1086,6 @@ public class UIInventoryMng : MonoBehaviour
                 UserdataContainer.instance.PlayerEquipment.Remove(mDecompositionInfo[i]);
             }
         }
-
-        mUiMng.mShopMng.mUiShopDecomposition.SelectCountUpdate(-mDecompositionInfo.Count);
 
         UserdataContainer.instance.PlayerInventoryListRefresh();
 

@@ -45,6 +45,7 @@ public class UIQuestItemMng : MonoBehaviour {
 			if(mQuestInfo.reward_type_1 > 0) {
 				SetRewardIcon(mReward1, mQuestInfo.reward_type_1);
 				mReward1Count.text = " x " + mQuestInfo.reward_quantity_1.ToString();
+				mReward1Count.gameObject.SetActive(true);
 			} else {
 				mReward1.gameObject.SetActive(false);
 				mReward1Count.gameObject.SetActive(false);
@@ -52,6 +53,7 @@ public class UIQuestItemMng : MonoBehaviour {
 			if(mQuestInfo.reward_type_2 > 0) {
 				SetRewardIcon(mReward2, mQuestInfo.reward_type_2);
 				mReward2Count.text = " x " + mQuestInfo.reward_quantity_2.ToString();
+				mReward2Count.gameObject.SetActive(true);
 			} else {
 				mReward2.gameObject.SetActive(false);
 				mReward2Count.gameObject.SetActive(false);
@@ -59,6 +61,7 @@ public class UIQuestItemMng : MonoBehaviour {
 			if(mQuestInfo.reward_type_3 > 0) {
 				SetRewardIcon(mReward3, mQuestInfo.reward_type_3);
 				mReward3Count.text = " x " + mQuestInfo.reward_quantity_3.ToString();
+				mReward3Count.gameObject.SetActive(true);
 			} else {
 				mReward3.gameObject.SetActive(false);
 				mReward3Count.gameObject.SetActive(false);
@@ -86,6 +89,7 @@ public class UIQuestItemMng : MonoBehaviour {
 
 	//1→골드, 2→젬, 3→스톤, 4→봉인석, 5→봉인석 열쇠, 6→소환석
 	private void SetRewardIcon(UISprite targetObject, int rewardType) {
+		targetObject.gameObject.SetActive(true);
 		switch(rewardType) {
 			case 1:
 				targetObject.spriteName = "Icon_Gold";

@@ -2,6 +2,7 @@ using DG.Tweening;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Advertisements;
 
 public class UIMng : MonoBehaviour, IObserver {
     #region members
@@ -786,6 +787,7 @@ public class UIMng : MonoBehaviour, IObserver {
                     if(mUiLoading.activeSelf){
                         OnLoading(Constant.LodingMode.Loding, false);
                     }
+                    Advertisement.Show("rewardedVideo", new ShowOptions{ resultCallback = result => DataMng.instance.Notify(result == ShowResult.Finished ? Constant.DataEvent.Ads_Show_Reward : Constant.DataEvent.Ads_Show_Fail) });
                     break;
 
                 case Constant.DataEvent.User_Advert_Complete_Finish:
