@@ -11,15 +11,17 @@ public static class Program
 
 	public static void Main(string[] args)
 	{
-		string user = "user.xml", url = null;
+		string user = "user.xml", url = null, signin = null;
 		bool fresh = false;
 		for (int i = 0; i < args.Length; i++)
 		{
 			if (args[i] == "--user") user = args[++i];
 			else if (args[i] == "--server") url = args[++i];
 			else if (args[i] == "--fresh") fresh = true;
+			else if (args[i] == "--signin") signin = args[++i];
 		}
 		Boot(user, fresh, url);
+		EngineHost.SocialId = signin;
 		Console.Write(Run("wait 1"));
 		for (string line; !EngineHost.QuitCalled && (line = Console.ReadLine()) != null && line.Trim() != "quit";)
 		{

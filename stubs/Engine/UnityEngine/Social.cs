@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Social (platform sign-in): it signs in only when a test sets EngineHost.SocialId.
+// Stand-in for UnityEngine.Social (platform sign-in): it signs in only when EngineHost.SocialId is set (by a test, or the Player's --signin).
 using System;
 
 namespace UnityEngine
