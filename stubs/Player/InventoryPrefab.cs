@@ -48,7 +48,7 @@ public static class InventoryPrefab
 	}
 
 	// A card shows either its item's parts or its empty-slot image.
-	static void Card(UIItemCardMng c)
+	public static void Card(UIItemCardMng c)
 	{
 		foreach (Component p in new Component[] { c.mItemLevel, c.mItemImg, c.mItemBackground, c.mItemEquipImg.transform, c.mComponent1, c.mComponent2, c.mComponent3, c.mItemCount, c.mIdentify.transform })
 			p.transform.SetParent(c.mItemExist.transform, false);

@@ -32,12 +32,12 @@ public static class ShopPrefab
 		UIShopEnchantMng enchant = shop.mUiShopEnchantMng;
 		foreach (UIShopEnchantTabMng scroll in new[] { enchant.mScroll1, enchant.mScroll2, enchant.mScroll3, enchant.mScroll4, enchant.mScroll5, enchant.mScroll6 })
 			scroll.gameObject.SetActive(true);
-		Card(enchant.mEnchantSlot.AddComponent<UIItemCardMng>());
+		InventoryPrefab.Card(enchant.mEnchantSlot.AddComponent<UIItemCardMng>());
 		UIShopSmithMng smith = shop.mUiShopSmithMng;
-		Card(smith.mUpgradeSlot.AddComponent<UIItemCardMng>());
+		InventoryPrefab.Card(smith.mUpgradeSlot.AddComponent<UIItemCardMng>());
 		foreach (UIItemCardMng slot in new[] { smith.mMaterialSlot1, smith.mMaterialSlot2, smith.mMaterialSlot3, smith.mMaterialSlot4, smith.mMaterialSlot5 })
 		{
-			Card(slot);
+			InventoryPrefab.Card(slot);
 			slot.gameObject.SetActive(true);
 		}
 		smith.mSmithEffect.SetActive(false);
@@ -70,15 +70,6 @@ public static class ShopPrefab
 		decomposition.mUiItemCompleteMng.transform.SetParent(decomposition.mItemCompletePanel.transform, false);
 		decomposition.mUiItemCompleteMng.gameObject.SetActive(true);
 		decomposition.mItemCompletePanel.SetActive(false);
-	}
-
-	// A slot's card shows either its item's parts or its empty-slot image.
-	static void Card(UIItemCardMng c)
-	{
-		foreach (Component p in new Component[] { c.mItemLevel, c.mItemImg, c.mItemBackground, c.mItemEquipImg.transform, c.mComponent1, c.mComponent2, c.mComponent3, c.mItemCount, c.mIdentify.transform })
-			p.transform.SetParent(c.mItemExist.transform, false);
-		c.mEmptyImg.transform.SetParent(c.mItemEmpty.transform, false);
-		c.mEquipSlotImg.transform.SetParent(c.mItemEmpty.transform, false);
 	}
 
 	static void Part(GameObject parent, string name)
