@@ -216,7 +216,7 @@ public class UIInGameTempInventoryMng : MonoBehaviour
 					equipment.grade = mDropItem[num4].gid;
 					equipment.state = 200;
 					equipment.identify = 1;
-					gameObject.GetComponent<UIItemCardMng>().SetItemCardInfo(equipment, IsComplete ? Constant.EquipState.Equip : Constant.EquipState.Inven);
+					gameObject.GetComponent<UIItemCardMng>().SetItemCardInfo(equipment, IsComplete ? Constant.EquipState.TempStorage : Constant.EquipState.Inven);
 					gameObject.SetActive(true);
 				}
 				else

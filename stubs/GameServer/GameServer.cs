@@ -18,6 +18,8 @@ public static class GameServer
 		{ "NickNameChange", "nickname", "player_info/name" },
 		{ "GameStart", "play_stage", "ingameinfo/st" },
 		{ "GameStart", "game_mode", "ingameinfo/gm" },
+		{ "GameEnd", "game_mode", "game_result/gm" },
+		{ "GameEnd", "step_count", "game_result/gs" },
 		{ "itemEquip", "equip_state", "equips/equip[inven_id=equip_inven_no]/state" },
 		{ "itemEquip", "change_state", "equips/equip[inven_id=change_inven_no]/state" },
 		{ "itemEquip", "100", "equips/equip[inven_id=remove_inven_no]/state" },

@@ -35,6 +35,10 @@ public static class PlayScene
 		if (player.BuffTransArr.Length > 0) return;
 		player.BuffTransArr = new[] { Part(player.gameObject, "Buff0").transform, Part(player.gameObject, "Buff1").transform, Part(player.gameObject, "Buff2").transform };
 
+		PetCtrl pet = Resources.Load<GameObject>("Pet").GetComponent<PetCtrl>();
+		pet.PetAttack.SetActive(false);
+		pet.PetHeal.SetActive(false);
+
 		Resources.Load<GameObject>("UIPrologue").GetComponent<UIPrologueMng>();
 		foreach (string dialogue in new[] { "TutorialDialogue", "TutorialDialogue01", "TutorialDialogue02", "TutorialDialogue03", "TutorialDialogue04", "TutorialDialogue05" })
 			Resources.Load<GameObject>(dialogue).GetComponent<TutoCtrl>();

@@ -6,10 +6,10 @@ using Xunit;
 // The stage (issue 8): "play" built as the Player builds it, from the setting a GameStart reply leaves.
 public class StageTests
 {
-	static StageMng Stage { get { return StageMng.instance; } }
-	static UIInGameMng Hud { get { return Stage.PlayerUI.mInGameMng; } }
+	internal static StageMng Stage { get { return StageMng.instance; } }
+	internal static UIInGameMng Hud { get { return Stage.PlayerUI.mInGameMng; } }
 
-	static void Play(int stage = 1, int mode = 1, int boss = 0, bool tutorial = false, int potion = 1)
+	internal static void Play(int stage = 1, int mode = 1, int boss = 0, bool tutorial = false, int potion = 1)
 	{
 		EngineHost.Reset();
 		DataMng.instance = new DataMng();
@@ -29,7 +29,7 @@ public class StageTests
 	}
 
 	// Level art a test gives a blank prefab: a tile the player's sensors can stand on.
-	static GameObject Tile(string prefab, float x, float y, string name = "World", string tag = "Tile")
+	internal static GameObject Tile(string prefab, float x, float y, string name = "World", string tag = "Tile")
 	{
 		GameObject t = new GameObject(name) { tag = tag };
 		t.transform.SetParent(Resources.Load<GameObject>(prefab).transform, false);
@@ -39,7 +39,7 @@ public class StageTests
 	}
 
 	// The steps down to the right from the start: the sensor sits 0.5 to the side and 0.5 below the tile the player stands on.
-	static void Stairs(string prefab, int count, float x = 0.1f, float y = 1.9f)
+	internal static void Stairs(string prefab, int count, float x = 0.1f, float y = 1.9f)
 	{
 		for (int k = 1; k <= count; k++) Tile(prefab, x + 0.5f * k, y + 0.08f - 0.58f * k);
 	}
@@ -49,7 +49,7 @@ public class StageTests
 		return EngineHost.Objects.Where(g => g.activeInHierarchy && g.name.StartsWith("Map01_") && g.name.EndsWith("(Clone)")).ToArray();
 	}
 
-	static void Walk(int direction, float seconds = 0.6f)
+	internal static void Walk(int direction, float seconds = 0.6f)
 	{
 		Stage.Player.InputDown(direction);
 		Stage.Player.InputUp(direction);
@@ -57,7 +57,7 @@ public class StageTests
 	}
 
 	// The steps the player's arrivals count, as PlayerCtrl adds them.
-	static void Steps(int count)
+	internal static void Steps(int count)
 	{
 		for (int i = 0; i < count; i++) DataMng.instance.AddSteps(1);
 	}

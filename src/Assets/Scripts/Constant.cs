@@ -35,7 +35,7 @@ public static class Constant
 		Item_Upgrade_Finish, Item_Option_Change_Finish, Item_Purification_Finish, Item_Purification_Get_Finish,
 		Shop_Info_Load_Finish, Shop_Purchase_Finish, Shop_Purchase_Fail, Shop_Refresh_Start, Shop_Refresh_Finish, Cash_Purchase_Finish,
 		Ingame_Setting_Finish, Ingame_Setting_Fail, Ingame_Complete_Finish, Ingame_Complete_Fail, Ingame_Revival_Finish, Ingame_Revival_Fail,
-		Ingame_Equip, Ingame_Step, Ingame_Battle, Ingame_PlayerDie
+		Ingame_Equip, Ingame_Step, Ingame_Battle, Ingame_PlayerDie, Ingame_Gameclear, Ingame_Item_Select_Finish
 	}
 
 	public enum ServerRequestType
@@ -44,7 +44,7 @@ public static class Constant
 		UserCouponUse, UserMessageGet, UserQuestComplete, UserRankSearch, UserRankEquipInfo, UserSkillEquip, UserSkillManage,
 		DailyDungeonReset, StageRewardGet, itemEquip, ComponuntEquip, ComponuntRemove, InventoryExtend, ItemSell, ItemUpgrade,
 		OptionChange, ItemPurification, ItemPurificatioGet, ShopInfoLoad, ShopPurchase, ShopRefresh, CashPurchaseStart,
-		GameStart, GameEnd, GameItemSelect
+		GameStart, GameEnd, GameItemSelect, GameRevival
 	}
 
 	public enum ServerConnStatus { Start, Finish, Fail }
@@ -206,6 +206,7 @@ public static class Constant
 			case ServerRequestType.ShopPurchase: return fail ? DataEvent.Shop_Purchase_Fail : DataEvent.Shop_Purchase_Finish;
 			case ServerRequestType.GameStart: return fail ? DataEvent.Ingame_Setting_Fail : DataEvent.Ingame_Setting_Finish;
 			case ServerRequestType.GameEnd: return fail ? DataEvent.Ingame_Complete_Fail : DataEvent.Ingame_Complete_Finish;
+			case ServerRequestType.GameRevival: return fail ? DataEvent.Ingame_Revival_Fail : DataEvent.Ingame_Revival_Finish;
 		}
 		if (fail)
 		{
@@ -234,6 +235,7 @@ public static class Constant
 			case ServerRequestType.ShopInfoLoad: return DataEvent.Shop_Info_Load_Finish;
 			case ServerRequestType.ShopRefresh: return DataEvent.Shop_Refresh_Finish;
 			case ServerRequestType.CashPurchaseStart: return DataEvent.Cash_Purchase_Finish;
+			case ServerRequestType.GameItemSelect: return DataEvent.Ingame_Item_Select_Finish;
 		}
 		return DataEvent.None;
 	}

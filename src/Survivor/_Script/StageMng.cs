@@ -603,26 +603,32 @@ public class StageMng : MonoBehaviour, IObserver
 
     public void ActivatePetRandom()
     {
+        mPetCtrl.ActivatePetRandom();
     }
 
     public void DeactivatePetRandom()
     {
+        mPetCtrl.DeactivatePetRandom();
     }
 
     public void ActivatePet(Constant.MonsterType monType)
     {
+        mPetCtrl.ActivatePet(monType);
     }
 
     public void PetBattleStart(int monInstanceId, Vector3 monsterPosition)
     {
+        mPetCtrl.BattleStart(monInstanceId, monsterPosition);
     }
 
     public void PetBattleFinish(int monInstanceId)
     {
+        mPetCtrl.BattleFinish(monInstanceId);
     }
    
     public void PetBattleFinishForce()
     {
+        mPetCtrl.BattleFinish(0, true);
     }
 
     public bool IsBossStage()

@@ -279,6 +279,10 @@ public class DataMng
 			mHp = (int)mPlayerOptions[(int)Constant.Options.MaxHp];
 			mMp = (int)mPlayerOptions[(int)Constant.Options.MaxMp];
 		}
+		else
+		{
+			Notify(Constant.DataEvent.Ingame_Gameclear);
+		}
 	}
 
 	public bool GetTutorial()

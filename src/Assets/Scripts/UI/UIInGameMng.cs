@@ -66,6 +66,54 @@ public class UIInGameMng : MonoBehaviour, IObserver
 			mFailPanel.SetActive(true);
 			RetryCountStart();
 		}
+		else if (e == Constant.DataEvent.Ingame_Gameclear)
+		{
+			GameEnd();
+		}
+		else if (e == Constant.DataEvent.Ingame_Complete_Finish)
+		{
+			mUiMng.OnLoading(Constant.LodingMode.Loding, false);
+			mTempInventory.SetActive(true);
+			mUiInGameTempInventoryMng.ShowCompleteInventory();
+		}
+		else if (e == Constant.DataEvent.Ingame_Item_Select_Finish)
+		{
+			ComeBack();
+		}
+	}
+
+	void GameEnd()
+	{
+		InGameSetInfo info = UserdataContainer.instance.InGameSettingInfo;
+		UserdataContainer.instance.DoCompleteGame();
+		WWWForm form = new WWWForm();
+		form.AddField("game_no", info.game_no);
+		form.AddField("game_mode", info.game_mode);
+		form.AddField("game_result", info.game_result);
+		form.AddField("step_count", DataMng.instance.GetSteps());
+		form.AddField("player_step_count", info.player_step_count);
+		form.AddField("n_monster_kill", info.n_monster_kill);
+		form.AddField("r_monster_kill", info.r_monster_kill);
+		form.AddField("t_monster_kill", info.t_monster_kill);
+		form.AddField("b_monster_kill", info.b_monster_kill);
+		form.AddField("use_potion_count", info.use_potion_count);
+		form.AddField("use_key_count", info.use_key_count);
+		mUiMng.OnLoading(Constant.LodingMode.ServerConnect, true);
+		NetworkMng.instance.OnServerRequest(Constant.ServerRequestType.GameEnd, form);
+	}
+
+	public void OnRevival()
+	{
+		mRetryTime = 0f;
+		mUiPlayerGameFail.NotInputMaskCtrl(true);
+		mUiMng.OnLoading(Constant.LodingMode.ServerConnect, true);
+		NetworkMng.instance.OnServerRequest(Constant.ServerRequestType.GameRevival, new WWWForm());
+	}
+
+	public void OnAdvertRevival()
+	{
+		mRetryTime = 0f;
+		mUiMng.AdvertStart(2);
 	}
 
 	public void RetryCountStart()

@@ -997,7 +997,6 @@ public class MonCtrl : MonoBehaviour, IObserver, IAction
 
             tEntry = spineAnimationState.SetAnimation(0, ATTACK_ANIMATION[mAttackIdx], false);
             tEntry.timeScale = 0.5f + mAttackSpd;
-            tEntry.Event += new Spine.AnimationState.TrackEntryEventDelegate(this.HandleEvent);
 			tEntry.Complete += (trackEntry) => {
 				mAttackIdx = UnityEngine.Random.Range (0, mAttackCount);
 				changeState (CharacterState.Idle);

@@ -729,7 +729,7 @@ public class UIMng : MonoBehaviour, IObserver {
 
                 case Constant.DataEvent.Ingame_Revival_Finish:
                     UserdataContainer.instance.PlayerInfo.gem = UserdataContainer.instance.PlayerInfo.gem - 50;
-                    if(mMainLobbyMng){
+                    if(mTopInfoMng){
                         mTopInfoMng.PlayerInfoRefresh();
                     }
                     if(mUiLoading.activeSelf){
@@ -802,7 +802,7 @@ public class UIMng : MonoBehaviour, IObserver {
                     else if( mAdvertType == 2){
                         mInGameMng.AdvertPotionActiveProc();
                         mInGameMng.mUiPlayerGameFail.SetRevivalCouont();
-                        DataMng.instance.Notify(Constant.DataEvent.Ingame_Revival_Finish);
+                        PlayerRevival();
                     }
                     else{
                         mInGameMng.OnAdvertPotionProcComplete();
