@@ -19,7 +19,6 @@ public static class GameServer
 		{ "GameStart", "play_stage", "ingameinfo/st" },
 		{ "GameStart", "game_mode", "ingameinfo/gm" },
 		{ "GameEnd", "game_mode", "game_result/gm" },
-		{ "GameEnd", "step_count", "game_result/gs" },
 		{ "itemEquip", "equip_state", "equips/equip[inven_id=equip_inven_no]/state" },
 		{ "itemEquip", "change_state", "equips/equip[inven_id=change_inven_no]/state" },
 		{ "itemEquip", "100", "equips/equip[inven_id=remove_inven_no]/state" },
@@ -62,7 +61,6 @@ public static class GameServer
 		var h = new HttpListener();
 		h.Prefixes.Add(sUrl = "http://127.0.0.1:" + port + "/");
 		h.Start();
-		if (sUser == null) LoadUser("user.xml");
 		new Thread(() => { while (true) Answer(h.GetContext()); }) { IsBackground = true }.Start();
 		return sUrl;
 	}

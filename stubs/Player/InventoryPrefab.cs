@@ -56,11 +56,11 @@ public static class InventoryPrefab
 		c.mEquipSlotImg.transform.SetParent(c.mItemEmpty.transform, false);
 	}
 
-	static GameObject Part(GameObject parent, string name)
+	public static GameObject Part(GameObject parent, string name, bool placeholder = true)
 	{
 		GameObject go = new GameObject(name);
 		go.transform.SetParent(parent.transform, false);
-		EngineHost.MarkPlaceholder(go);
+		EngineHost.MarkPlaceholder(go, placeholder);
 		return go;
 	}
 }

@@ -1,5 +1,6 @@
 // The parts of the missing camp prefabs ("UIMainLobby", "UIRankPopUp", "UIDialogue") that the game's code reaches: each popup on the object the lobby opens, row prefabs with their parts under the objects that show or hide them.
 using UnityEngine;
+using static InventoryPrefab;
 
 public static class LobbyPrefab
 {
@@ -64,13 +65,5 @@ public static class LobbyPrefab
 	static void Put(GameObject parent, params Component[] parts)
 	{
 		foreach (Component c in parts) c.transform.SetParent(parent.transform, false);
-	}
-
-	static GameObject Part(GameObject parent, string name, bool placeholder = true)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent.transform, false);
-		EngineHost.MarkPlaceholder(go, placeholder);
-		return go;
 	}
 }

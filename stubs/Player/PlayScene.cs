@@ -1,5 +1,6 @@
 // The "play" scene: its root objects with the game's own components, and the parts of the missing prefabs the game's code reaches.
 using UnityEngine;
+using static InventoryPrefab;
 
 public static class PlayScene
 {
@@ -70,13 +71,5 @@ public static class PlayScene
 		Part(top.gameObject, "BtnInventory");
 		Part(top.mInGameInfo, "InGameKeyUI");
 		Part(top.mInGameInfo, "BtnPosion");
-	}
-
-	static GameObject Part(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent.transform, false);
-		EngineHost.MarkPlaceholder(go);
-		return go;
 	}
 }

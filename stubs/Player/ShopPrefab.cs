@@ -1,5 +1,6 @@
 // The parts of the missing "UIShop" prefab that the game's code reaches: each shop's panel carrying its manager, the slots shown in it, the shared detail window, effects and masks that start hidden.
 using UnityEngine;
+using static InventoryPrefab;
 
 public static class ShopPrefab
 {
@@ -50,10 +51,10 @@ public static class ShopPrefab
 		{
 			GameObject slot = slots[i];
 			slot.transform.SetParent((i < 8 ? skill.mActiveTab : skill.mPassiveTab).transform, false);
-			Part(slot, "Select");
+			Part(slot, "Select", false);
 			slot.AddComponent<UIShopSkillSlotMng>();
-			Part(slot, "Icon");
-			Part(slot, "Lock");
+			Part(slot, "Icon", false);
+			Part(slot, "Lock", false);
 		}
 
 		UIShopPurificationMng purify = shop.mUiPurificationMng;
@@ -70,10 +71,5 @@ public static class ShopPrefab
 		decomposition.mUiItemCompleteMng.transform.SetParent(decomposition.mItemCompletePanel.transform, false);
 		decomposition.mUiItemCompleteMng.gameObject.SetActive(true);
 		decomposition.mItemCompletePanel.SetActive(false);
-	}
-
-	static void Part(GameObject parent, string name)
-	{
-		new GameObject(name).transform.SetParent(parent.transform, false);
 	}
 }

@@ -57,7 +57,7 @@ public static class Constant
 	{
 		EquipHead = 1, EquipChest, EquipHands, EquipLegs, EquipNecklace, EquipRing, EquipAmulet, EquipLeftHand, EquipRightHand,
 		ShopEnchantSlot, ShopSmithSlot, ShopMaterialSlot, EquipHole, Component, Material,
-		Inven = 100, Equip, TempStorage, RankPopup,
+		Inven = 100, TempStorage = 102, RankPopup,
 		ShopPurificationSlot1 = 121, ShopPurificationSlot2, ShopPurificationSlot3, ShopPurificationSlot4, ShopPurificationSlot5,
 		Temp = 200
 	}

@@ -15,28 +15,16 @@ public class EventDelegate
 
 	MonoBehaviour mTarget;
 	string mMethodName;
-	Callback mCallback;
 	Parameter[] mParameters;
 
-	public EventDelegate(Callback call) { mCallback = call; }
+	public EventDelegate(Callback call) { }
 	public EventDelegate(MonoBehaviour target, string methodName) { mTarget = target; mMethodName = methodName; }
 
-	MethodInfo Method { get { return mTarget.GetType().GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic); } }
 	public Parameter[] parameters
 	{
-		get
-		{
-			if (mParameters == null && mTarget != null) mParameters = new Parameter[Method.GetParameters().Length];
-			return mParameters;
-		}
+		get { return mParameters ?? (mParameters = new Parameter[mTarget.GetType().GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetParameters().Length]); }
 	}
 
-	public void Execute()
-	{
-		if (mCallback != null) mCallback();
-		else if (mTarget) Method.Invoke(mTarget, Array.ConvertAll(parameters, p => p.value));
-	}
-	public static void Execute(List<EventDelegate> list) { foreach (var d in list.ToArray()) d.Execute(); }
 	public static void Add(List<EventDelegate> list, EventDelegate del) { list.Add(del); }
 }
 
@@ -54,7 +42,6 @@ public class UIWrapContent : MonoBehaviour
 {
 	public delegate void OnInitializeItem(GameObject go, int wrapIndex, int realIndex);
 	public int itemSize = 100, minIndex, maxIndex;
-	public bool cullContent = true;
 	public OnInitializeItem onInitializeItem;
 	List<Transform> mChildren = new List<Transform>();
 
@@ -79,7 +66,7 @@ public class UIWrapContent : MonoBehaviour
 			var t = mChildren[i];
 			int real = Mathf.FloorToInt(t.localPosition.y / itemSize + .5f);
 			bool on = minIndex == maxIndex || minIndex <= real && real <= maxIndex;
-			if (cullContent) t.gameObject.SetActive(on);
+			t.gameObject.SetActive(on);
 			if (on) Init(t, i);
 		}
 	}
@@ -92,7 +79,7 @@ public class UIWrapContent : MonoBehaviour
 
 public class UIGrid : MonoBehaviour
 {
-	public float cellWidth = 200f, cellHeight = 200f;
+	public float cellWidth = 200f;
 	public int maxPerLine;
 
 	public void Reposition()
@@ -102,7 +89,7 @@ public class UIGrid : MonoBehaviour
 		{
 			var t = transform.GetChild(i);
 			if (!t.gameObject.activeSelf) continue;
-			t.localPosition = maxPerLine > 0 ? new Vector3(n % maxPerLine * cellWidth, -(n / maxPerLine) * cellHeight, 0f) : new Vector3(n * cellWidth, 0f, 0f);
+			t.localPosition = maxPerLine > 0 ? new Vector3(n % maxPerLine * cellWidth, -(n / maxPerLine) * 200f, 0f) : new Vector3(n * cellWidth, 0f, 0f);
 			n++;
 		}
 	}

@@ -13,7 +13,7 @@ public class UIRect : MonoBehaviour
 public class UIWidget : UIRect
 {
 	[SerializeField] Color mColor = Color.white;
-	public int depth, width = 100, height = 100;
+	public int depth, height;
 	public Color color { get { return mColor; } set { mColor = value; } }
 	public float alpha { get { return mColor.a; } set { mColor.a = value; } }
 }
@@ -26,7 +26,7 @@ public class UILabel : UIWidget
 
 public class UIBasicSprite : UIWidget
 {
-	public enum Flip { Nothing, Horizontally, Vertically, Both }
+	public enum Flip { Nothing, Vertically }
 	public Flip flip;
 }
 

@@ -23,15 +23,9 @@ namespace Spine
 
 	public class Skin
 	{
-		public struct AttachmentKeyTuple
-		{
-			public readonly int slotIndex;
-			public readonly string name;
-			public AttachmentKeyTuple(int slotIndex, string name) { this.slotIndex = slotIndex; this.name = name; }
-		}
-		public string Name { get; }
+		public struct AttachmentKeyTuple { }
 		public Dictionary<AttachmentKeyTuple, Attachment> Attachments { get; } = new Dictionary<AttachmentKeyTuple, Attachment>();
-		public Skin(string name) { Name = name; }
+		public Skin(string name) { }
 	}
 
 	public class Animation
@@ -49,19 +43,16 @@ namespace Spine
 
 	public class SkeletonData
 	{
-		internal bool mBlank;
 		Dictionary<string, object> mMade = new Dictionary<string, object>();
 		public List<Animation> Animations { get; } = new List<Animation>();
-		public List<Skin> Skins { get; } = new List<Skin>();
 
 		public Animation FindAnimation(string animationName)
 		{
 			return Animations.Find(a => a.name == animationName) ?? (Animation)Made("a:" + animationName, () => new Animation(animationName, 1f));
 		}
-		public Skin FindSkin(string skinName) { return Skins.Find(s => s.Name == skinName) ?? (Skin)Made("s:" + skinName, () => new Skin(skinName)); }
+		public Skin FindSkin(string skinName) { return (Skin)Made("s:" + skinName, () => new Skin(skinName)); }
 		object Made(string key, Func<object> make)
 		{
-			if (!mBlank) return null;
 			if (!mMade.TryGetValue(key, out var o)) mMade[key] = o = make();
 			return o;
 		}
@@ -70,10 +61,8 @@ namespace Spine
 	public class Skeleton
 	{
 		public SkeletonData data;
-		public Skin Skin { get; private set; }
-		public float R = 1f, G = 1f, B = 1f, A = 1f;
 		public Skeleton(SkeletonData data) { this.data = data; }
-		public void SetSkin(Skin newSkin) { Skin = newSkin; }
+		public void SetSkin(Skin newSkin) { }
 		public void SetSlotsToSetupPose() { }
 	}
 
@@ -82,12 +71,11 @@ namespace Spine
 		public Animation Animation { get; internal set; }
 		public bool Loop { get; internal set; }
 		public float timeScale = 1f;
-		public float TimeScale { get { return timeScale; } set { timeScale = value; } }
+		public float TimeScale { set { timeScale = value; } }
 		public float TrackTime { get; internal set; }
-		public event AnimationState.TrackEntryDelegate Interrupt, End, Complete;
+		public event AnimationState.TrackEntryDelegate Interrupt, Complete;
 		public event AnimationState.TrackEntryEventDelegate Event;
 		internal void OnInterrupt() { Interrupt?.Invoke(this); }
-		internal void OnEnd() { End?.Invoke(this); }
 		internal void OnComplete() { Complete?.Invoke(this); }
 		internal void OnEvent(Event e) { Event?.Invoke(this, e); }
 	}
@@ -96,7 +84,7 @@ namespace Spine
 	{
 		public delegate void TrackEntryDelegate(TrackEntry trackEntry);
 		public delegate void TrackEntryEventDelegate(TrackEntry trackEntry, Event e);
-		public event TrackEntryDelegate End, Complete;
+		public event TrackEntryDelegate Complete;
 		public event TrackEntryEventDelegate Event;
 		SkeletonData mData;
 		Dictionary<int, TrackEntry> mTracks = new Dictionary<int, TrackEntry>();
@@ -105,14 +93,11 @@ namespace Spine
 
 		public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
 		{
-			var a = mData.FindAnimation(animationName) ?? throw new ArgumentException("Animation not found: " + animationName, nameof(animationName));
-			if (mTracks.TryGetValue(trackIndex, out var old)) { old.OnInterrupt(); Ended(old); }
-			return mTracks[trackIndex] = new TrackEntry { Animation = a, Loop = loop };
+			if (mTracks.TryGetValue(trackIndex, out var old)) old.OnInterrupt();
+			return mTracks[trackIndex] = new TrackEntry { Animation = mData.FindAnimation(animationName), Loop = loop };
 		}
 
 		public bool Apply(Skeleton skeleton) { return true; }
-
-		void Ended(TrackEntry e) { e.OnEnd(); End?.Invoke(e); }
 
 		TrackEntry Current(int track) { return mTracks.TryGetValue(track, out var e) ? e : null; }
 
@@ -136,7 +121,7 @@ namespace Spine
 					Complete?.Invoke(e);
 					if (!e.Loop)
 					{
-						if (Current(p.Key) == e) { mTracks.Remove(p.Key); Ended(e); }
+						if (Current(p.Key) == e) mTracks.Remove(p.Key);
 						break;
 					}
 					if (d <= 0f) break;
@@ -151,9 +136,7 @@ namespace Spine.Unity
 	public class SkeletonDataAsset : UnityEngine.Object
 	{
 		SkeletonData mData;
-		public SkeletonDataAsset() { }
-		public SkeletonDataAsset(SkeletonData data) { mData = data; }
-		public SkeletonData GetSkeletonData(bool quiet) { return mData ?? (mData = new SkeletonData { mBlank = true }); }
+		public SkeletonData GetSkeletonData(bool quiet) { return mData ?? (mData = new SkeletonData()); }
 	}
 
 	public class SkeletonAnimation : MonoBehaviour
@@ -161,7 +144,6 @@ namespace Spine.Unity
 		public SkeletonDataAsset skeletonDataAsset;
 		public Skeleton skeleton;
 		public Spine.AnimationState state;
-		public float timeScale = 1f;
 
 		public Skeleton Skeleton { get { Initialize(); return skeleton; } }
 		public Spine.AnimationState AnimationState { get { Initialize(); return state; } }
@@ -176,20 +158,14 @@ namespace Spine.Unity
 		void Awake() { Initialize(); }
 		void Update()
 		{
-			state.Update(Time.deltaTime * timeScale);
+			state.Update(Time.deltaTime);
 			state.Apply(skeleton);
 		}
 	}
 
 	public static class SkeletonExtensions
 	{
-		public static void SetColor(this Skeleton skeleton, Color color)
-		{
-			skeleton.R = color.r;
-			skeleton.G = color.g;
-			skeleton.B = color.b;
-			skeleton.A = color.a;
-		}
+		public static void SetColor(this Skeleton skeleton, Color color) { }
 	}
 }
 
@@ -197,6 +173,6 @@ namespace Spine.Unity.Modules
 {
 	public class SkeletonGhost : MonoBehaviour
 	{
-		public bool ghostingEnabled = true;
+		public bool ghostingEnabled;
 	}
 }

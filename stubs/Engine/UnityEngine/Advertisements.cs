@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine.Advertisements
 {
-	public enum ShowResult { Failed, Skipped, Finished }
+	public enum ShowResult { Skipped, Finished }
 
 	public class ShowOptions
 	{
@@ -12,7 +12,6 @@ namespace UnityEngine.Advertisements
 
 	public static class Advertisement
 	{
-		public static bool IsReady(string placementId = null) { return true; }
 		public static void Show(string placementId = null, ShowOptions showOptions = null) { showOptions?.resultCallback?.Invoke(EngineHost.AdResult); }
 	}
 }

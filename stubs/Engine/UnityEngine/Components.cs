@@ -25,27 +25,23 @@ namespace UnityEngine
 		public Color color = Color.white;
 	}
 
-	public enum ParticleSystemScalingMode { Hierarchy, Local, Shape }
+	public enum ParticleSystemScalingMode { }
 
 	public struct MinMaxGradient
 	{
-		public Color color;
-		public static implicit operator MinMaxGradient(Color c) { return new MinMaxGradient { color = c }; }
+		public static implicit operator MinMaxGradient(Color c) { return default; }
 	}
 
 	public class ParticleSystem : MonoBehaviour
 	{
 		public struct MainModule
 		{
-			internal ParticleSystem mPs;
-			public MinMaxGradient startColor { get { return mPs.mColor; } set { mPs.mColor = value; } }
-			public ParticleSystemScalingMode scalingMode { get { return mPs.mScaling; } set { mPs.mScaling = value; } }
+			public MinMaxGradient startColor { set { } }
+			public ParticleSystemScalingMode scalingMode { set { } }
 		}
-		[SerializeField] MinMaxGradient mColor = Color.white;
-		[SerializeField] ParticleSystemScalingMode mScaling = ParticleSystemScalingMode.Local;
 		bool mPlaying;
 		float mFrom, mAt;
-		public MainModule main { get { return new MainModule { mPs = this }; } }
+		public MainModule main { get { return default; } }
 		float Elapsed { get { return mPlaying ? mAt + Time.time - mFrom : mAt; } }
 		public bool isPlaying { get { return mPlaying && Elapsed < 1f; } }
 		void OnEnable() { mAt = 0f; Play(); }
@@ -84,9 +80,8 @@ namespace UnityEngine
 
 	public class Animator : MonoBehaviour
 	{
-		[SerializeField] RuntimeAnimatorController mCtrl;
 		float mFrom;
-		public RuntimeAnimatorController runtimeAnimatorController { get { return mCtrl; } set { mCtrl = value; mFrom = Time.time; } }
+		public RuntimeAnimatorController runtimeAnimatorController { set { mFrom = Time.time; } }
 		void OnEnable() { mFrom = Time.time; }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { normalizedTime = isActiveAndEnabled ? Time.time - mFrom : 0f }; }
 	}
@@ -97,9 +92,8 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public bool loop;
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = true; }
-		public void Pause() { isPlaying = false; }
+		public void Play() { }
+		public void Pause() { }
 	}
 }
 

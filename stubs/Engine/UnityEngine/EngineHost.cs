@@ -65,7 +65,7 @@ namespace UnityEngine
 			{
 				if (op.mFrame >= Time.frameCount) continue;
 				op.progress = Math.Max(op.progress, 0.9f);
-				if (op.allowSceneActivation) { sOps.Remove(op); Load(op.mScene); op.progress = 1f; op.isDone = true; }
+				if (op.allowSceneActivation) { sOps.Remove(op); Load(op.mScene); }
 			}
 		}
 

@@ -74,8 +74,6 @@ namespace UnityEngine
 			if (mFrame >= Time.frameCount) return false;
 			if (mWait is WaitForSeconds) return Time.time >= mUntil;
 			if (mWait is Coroutine c) return c.mDone;
-			if (mWait is AsyncOperation a) return a.isDone;
-			if (mWait is WWW w) return w.isDone;
 			return true;
 		}
 

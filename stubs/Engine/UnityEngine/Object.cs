@@ -12,7 +12,6 @@ namespace UnityEngine
 		string mName = "";
 		public virtual string name { get { return mName; } set { mName = value; } }
 		public int GetInstanceID() { return mId; }
-		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 		public override int GetHashCode() { return mId; }
 		public override bool Equals(object o) { return (o == null || o is Object) && this == (Object)o; }
 		public static implicit operator bool(Object o) { return o is not null && !o.mDead; }

@@ -12,7 +12,6 @@ namespace UnityEngine
 	public abstract class Collider2D : Behaviour
 	{
 		public Vector2 offset;
-		public bool isTrigger;
 		internal Vector2 mC;
 		internal float mR, mW, mH;
 		internal Rigidbody2D mBody;

@@ -13,7 +13,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.Error.WriteLine(message); }
-		public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
 		public static void LogError(object message)
 		{
 			EngineHost.Errors.Add(message + "");
@@ -25,7 +24,6 @@ namespace UnityEngine
 	{
 		static Dictionary<string, object> sV = new Dictionary<string, object>();
 		public static int GetInt(string key, int defaultValue = 0) { return sV.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0f) { return sV.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { return sV.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
 		public static void SetInt(string key, int value) { sV[key] = value; }
 		public static void SetString(string key, string value) { sV[key] = value; }
@@ -37,8 +35,7 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static string version { get { return "1.0"; } }
-		public static int targetFrameRate = -1;
+		public static int targetFrameRate;
 		public static void Quit() { EngineHost.QuitCalled = true; }
 		public static void OpenURL(string url) { EngineHost.Urls.Add(url); }
 	}
@@ -68,7 +65,6 @@ namespace UnityEngine
 		public static Object Load(string path) { return Load<GameObject>(path); }
 		public static T Load<T>(string path) where T : Object
 		{
-			if (typeof(Component).IsAssignableFrom(typeof(T))) return Load<GameObject>(path).GetComponent<T>();
 			var k = typeof(T).Name + ":" + path;
 			if (!sC.TryGetValue(k, out var o))
 			{

@@ -8,7 +8,6 @@ namespace UnityEngine
 		internal string mScene;
 		internal int mFrame = Time.frameCount;
 		public float progress { get; internal set; }
-		public bool isDone { get; internal set; }
 		public bool allowSceneActivation = true;
 	}
 }

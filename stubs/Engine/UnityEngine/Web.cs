@@ -18,7 +18,6 @@ namespace UnityEngine
 		static readonly HttpClient sHttp = new HttpClient(new HttpClientHandler { UseProxy = false }) { Timeout = TimeSpan.FromSeconds(10) };
 		public string text { get; } = "";
 		public string error { get; }
-		public bool isDone { get { return true; } }
 
 		public WWW(string url, WWWForm form)
 		{

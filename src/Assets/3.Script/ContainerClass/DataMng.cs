@@ -28,7 +28,6 @@ public class DataMng
 	bool mIsBattle;
 	bool mIsTwohand;
 	bool mIsBothhand;
-	Constant.PlayState mGameState;
 
 	public void AddObserver(IObserver observer)
 	{
@@ -273,7 +272,6 @@ public class DataMng
 
 	public void ChangeGameState(Constant.PlayState state)
 	{
-		mGameState = state;
 		if (state == Constant.PlayState.Playing)
 		{
 			mHp = (int)mPlayerOptions[(int)Constant.Options.MaxHp];

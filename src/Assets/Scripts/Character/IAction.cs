@@ -4,5 +4,4 @@ public interface IAction
 {
 	void SetCallerObject(GameObject obj);
 	bool CallAction(Constant.ActionType action, float data);
-	void CallActionEx(Constant.ActionTypeEx action, int data);
 }
