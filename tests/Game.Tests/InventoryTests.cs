@@ -79,8 +79,8 @@ public class InventoryTests
 		Func<Equipment, double>[] keys = {
 			e => e.state * 1e6 + e.identify * 1e5 + e.item_type * 1e4 - e.grade * 1e3 + e.inven_id,
 			e => e.state * 1e6 + e.identify * 1e5 - e.grade * 1e3 + e.item_type,
-			e => e.state * 1e6 + e.identify * 1e5 + e.inven_id / 1e9 };
-		for (int i = 3; i >= 1; i--)
+			e => e.state * 1e6 + e.identify * 1e5 + e.inven_id / 1e3 };
+		for (int i = 1; i <= 3; i++)
 		{
 			Program.Run("tap UIInventoryMng.InventoryItemSort mSortList/Label(Setting" + i + ")");
 			var k = Grid().Select(keys[i - 1]).ToList();
@@ -202,13 +202,16 @@ public class InventoryTests
 	[Fact]
 	public void StatusPanelShowsTheAppliedOptions()
 	{
-		var o = DataMng.instance.GetPlayerOptions();
 		var s = mInv.mStatusMng;
 		Assert.Equal("31", s.mAttack.text);
-		Assert.Equal(Constant.ConvertOptionValue(15, o[15]), s.mDefence.text);
+		Assert.Equal("22", s.mDefence.text);
 		Assert.Equal("5%", s.mStatus_val_2.text);
 		Assert.Equal("20%", s.mStatus_val_3.text);
-		Assert.Equal(Constant.ConvertOptionValue(3, o[3]), s.mStatus_val_11.text);
+		Item(4).option_id2 = 16;
+		DataMng.instance.ApplyData(Constant.DataEvent.None);
+		mInv.StatusInfoRefresh();
+		Assert.Equal(Constant.ConvertOptionValue(16, Item(4).option_val2), s.mStatus_val_9.text);
+		Assert.Equal("0%", s.mStatus_val_10.text);
 	}
 
 	[Fact]

@@ -346,7 +346,7 @@ public class UIInventoryMng : MonoBehaviour
         int identifyWeight = 100000;
         int typeWeight = 10000;
         int rareWeight = 1000;
-        int invenWeight = 1000000000;
+        decimal invenWeight = 1000000000;
 
         if(mPlayerInventoryDB != null)
         {
@@ -395,9 +395,9 @@ public class UIInventoryMng : MonoBehaviour
                 else if (mItemSort == Constant.ItemSort.Recent)
                 {
                     if (A.state * stateWeight + A.identify * identifyWeight 
-                        + (double)A.inven_id/invenWeight > B.state * stateWeight + B.identify * identifyWeight + (double)B.inven_id/invenWeight) return 1;
+                        + A.inven_id/invenWeight > B.state * stateWeight + B.identify * identifyWeight + B.inven_id/invenWeight) return 1;
                     if (A.state * stateWeight + A.identify * identifyWeight 
-                        + (double)A.inven_id/invenWeight < B.state * stateWeight + B.identify * identifyWeight + (double)B.inven_id/invenWeight) return - 1;
+                        + A.inven_id/invenWeight < B.state * stateWeight + B.identify * identifyWeight + B.inven_id/invenWeight) return - 1;
                     else return 0;
                 }
                 else
