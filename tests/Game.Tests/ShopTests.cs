@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using Xunit;
 
 // The camp's shops (issue 7), opened from the camp as the Player does.
@@ -164,9 +163,8 @@ public class ShopTests
 		Assert.False(mUi.transform.parent.GetComponentInChildren<IAPMng>().GetIsLoading());
 		Assert.False(mUi.mUiLoading.activeSelf);
 		Run("tap UIPopUpMng.OnOk");
-		UnityPurchasing.Paid = new Product { receipt = "receipt-1" };
-		try { Buy("TabChangeGem", 0); }
-		finally { UnityPurchasing.Paid = null; }
+		EngineHost.PaidReceipt = "receipt-1";
+		Buy("TabChangeGem", 0);
 		Assert.StartsWith("ShopPurchase shop_no=1 receipt_no=1 receipt=receipt-1 ", Last);
 		Assert.Equal(32, Popup);
 	}

@@ -16,6 +16,7 @@ namespace UnityEngine
 		public static bool QuitCalled;
 		public static string SocialId;
 		public static ShowResult AdResult = ShowResult.Skipped;
+		public static string PaidReceipt;
 
 		internal static List<GameObject> sRoots = new List<GameObject>();
 		internal static List<(Object o, float t)> sKill = new List<(Object, float)>();
@@ -89,6 +90,7 @@ namespace UnityEngine
 			QuitCalled = false;
 			SocialId = null;
 			AdResult = ShowResult.Skipped;
+			PaidReceipt = null;
 		}
 
 		internal static void Load(string name)

@@ -6,6 +6,7 @@ public class IAPMng : MonoBehaviour, IStoreListener
 	public GameObject mLoadingPanel;
 
 	bool mIsLoading;
+	string mProductId;
 
 	public bool GetIsLoading()
 	{
@@ -22,7 +23,20 @@ public class IAPMng : MonoBehaviour, IStoreListener
 	{
 		mIsLoading = true;
 		mLoadingPanel.SetActive(true);
-		UnityPurchasing.InitiatePurchase(this, productId);
+		mProductId = productId;
+		ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
+		builder.AddProduct(productId, ProductType.Consumable);
+		UnityPurchasing.Initialize(this, builder);
+	}
+
+	public void OnInitialized(IStoreController controller, IExtensionProvider extensions)
+	{
+		controller.InitiatePurchase(mProductId);
+	}
+
+	public void OnInitializeFailed(InitializationFailureReason error)
+	{
+		OnPurchaseFailed(null, PurchaseFailureReason.PurchasingUnavailable);
 	}
 
 	public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
