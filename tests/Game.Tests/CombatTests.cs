@@ -108,12 +108,11 @@ public class CombatTests
 		return HUDRoot.go.GetComponentsInChildren<UIFollowTarget>(true).Where(f => f.target == target).SelectMany(f => f.GetComponentsInChildren<UIProgressBar>(true)).Last().value;
 	}
 
-	// Stuff on a start tile (by name), as a spawner puts it there (a chest's kind given: -1 wood, -2 stone, -3 gold).
-	static StuffCtrl Put(Constant.StuffType type, int id, string name = "World")
+	// Stuff on the start tile "World", as a spawner puts it there (a chest's kind given: -1 wood, -2 stone, -3 gold).
+	static StuffCtrl Put(Constant.StuffType type, int id)
 	{
-		GameObject tile = EngineHost.Objects.First(g => g.name == name && g.transform.parent.name == "StartTiles(Clone)"), obj;
-		EZObjectPools.EZObjectPool pool = (int)type < Stage.StuffPools.Length ? Stage.StuffPools[(int)type] : EZObjectPools.EZObjectPool.CreateObjectPool(Resources.Load<GameObject>("Stuff_" + type), "Stuff_" + type, 1, true, true, true);
-		pool.TryGetNextObject(tile.transform.position, Quaternion.identity, out obj);
+		GameObject tile = EngineHost.Objects.First(g => g.name == "World" && g.transform.parent.name == "StartTiles(Clone)"), obj;
+		Stage.StuffPools[(int)type].TryGetNextObject(tile.transform.position, Quaternion.identity, out obj);
 		obj.transform.parent = tile.transform;
 		obj.GetComponent<StuffCtrl>().Init(id);
 		return obj.GetComponent<StuffCtrl>();
@@ -312,25 +311,22 @@ public class CombatTests
 		Assert.False(stuff.gameObject.activeSelf);
 	}
 
-	// A trap and an event from their points on the map's tiles, a marble and a buff put on the start tiles between.
+	// A trap, a marble, a buff and an event from their points on the map's tiles.
 	[Fact]
 	public void StuffOnTheWayHurtsHealsBuffsAndTalks()
 	{
 		Fight();
-		foreach (int k in new[] { 1, 4 })
+		Constant.StuffType[] types = { Constant.StuffType.Trap, Constant.StuffType.MarbleHP, Constant.StuffType.BuffAttack, Constant.StuffType.Event };
+		for (int k = 1; k <= 4; k++)
 		{
 			GameObject tile = Tile("Map01_1", 8.26f + 0.5f * k, 6.17f - 0.58f * k);
 			tile.AddComponent<Rigidbody2D>();
 			GameObject point = new GameObject("StuffPoint");
 			point.transform.SetParent(tile.transform, false);
-			point.AddComponent<StuffPointCtrl>().StuffType = k == 1 ? Constant.StuffType.Trap : Constant.StuffType.Event;
+			point.AddComponent<StuffPointCtrl>().StuffType = types[k - 1];
 		}
-		Tile("StartTiles", 1.1f, 0.82f, "World2");
-		Tile("StartTiles", 1.6f, 0.24f, "World3");
 		EngineHost.Run(0.1f);
 		Steps(1);
-		Put(Constant.StuffType.MarbleHP, (int)Constant.StuffType.MarbleHP, "World2");
-		Put(Constant.StuffType.BuffAttack, (int)Constant.StuffType.BuffAttack, "World3");
 		EngineHost.Run(4.4f);
 
 		Walk(1);

@@ -116,6 +116,31 @@ public class UIInGameMng : MonoBehaviour, IObserver
 		mUiMng.AdvertStart(2);
 	}
 
+	public void OnInputDown(int direction)
+	{
+		StageMng.instance.Player.InputDown(direction);
+	}
+
+	public void OnInputUp(int direction)
+	{
+		StageMng.instance.Player.InputUp(direction);
+	}
+
+	public void OnBattleSkill(int idx)
+	{
+		StageMng.instance.Player.TrySkill(idx);
+	}
+
+	public void OnBackSkill()
+	{
+		StageMng.instance.Player.TrySkill();
+	}
+
+	public void OnAdvertPotion()
+	{
+		mUiMng.AdvertStart(3);
+	}
+
 	public void RetryCountStart()
 	{
 		mRetryTime = 10f;

@@ -475,6 +475,9 @@ public class UIMng : MonoBehaviour, IObserver {
                     case Constant.DataEvent.User_Advert_Start_Fail:
                         if(UserdataContainer.instance.mServerResult == -3){
                             OnPopUpOpen(29, Constant.DataEvent.None, Constant.MoneyType.None, 0);
+                            if(mAdvertType == 2){
+                                mInGameMng.RetryCountStart();
+                            }
                         }
                         break;
 
@@ -781,6 +784,9 @@ public class UIMng : MonoBehaviour, IObserver {
 
                 case Constant.DataEvent.Ads_Show_Fail:
                     OnPopUpOpen(29, Constant.DataEvent.None, Constant.MoneyType.None, 0);
+                    if(mAdvertType == 2){
+                        mInGameMng.RetryCountStart();
+                    }
                     break;
 
                 case Constant.DataEvent.User_Advert_Start_Finish:
