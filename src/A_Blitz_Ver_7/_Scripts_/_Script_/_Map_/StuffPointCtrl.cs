@@ -1,4 +1,3 @@
-using EZObjectPools;
 using UnityEngine;
 
 public class StuffPointCtrl : MonoBehaviour
@@ -30,8 +29,7 @@ public class StuffPointCtrl : MonoBehaviour
 			stuffId = (int)mChests [Random.Range (0, mChests.Length)];
 
 		GameObject obj;
-		EZObjectPool pool = StuffType < Constant.StuffType.MarbleHP ? StageMng.instance.StuffPools [(int)StuffType] : StageMng.instance.ExStuffPools [Mathf.Max (0, StuffType - Constant.StuffType.MarbleMP)];
-		pool.TryGetNextObject ((Vector2)transform.parent.position + transform.parent.GetComponent<Collider2D> ().offset, mZeroQuar, out obj);
+		(StuffType < Constant.StuffType.MarbleHP ? StageMng.instance.StuffPools [(int)StuffType] : StageMng.instance.ExStuffPools [Mathf.Max (0, StuffType - Constant.StuffType.MarbleMP)]).TryGetNextObject ((Vector2)transform.parent.position + transform.parent.GetComponent<Collider2D> ().offset, mZeroQuar, out obj);
 		obj.transform.parent = transform.parent;
 		obj.GetComponent<StuffCtrl> ().Init (stuffId);
 
