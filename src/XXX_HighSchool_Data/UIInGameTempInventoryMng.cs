@@ -287,7 +287,7 @@ public class UIInGameTempInventoryMng : MonoBehaviour
 		mEpicItemCountView.text = "x" + mEpicItemGetCount.ToString();
 		mLegendItemCountView.text = "x" + mLegendItemGetCount.ToString();
 		DropItemSort();
-		mNowDropItemRowCount = (int)Mathf.Ceil(mDropItem.Count / mMaxColumItemCount);
+		mNowDropItemRowCount = (int)Mathf.Ceil((float)mDropItem.Count / (float)mMaxColumItemCount);
 		if (mDropItem.Count > 0)
 		{
 			mItemWrapContent.onInitializeItem = SetDropItemList;
@@ -400,7 +400,7 @@ public class UIInGameTempInventoryMng : MonoBehaviour
 			return;
 		}
 		mBtnAutoSelect.SetActive(true);
-		mSelectCardCount = 0;
+		SelectGetCard(-mSelectCardCount);
 		for (int i = 0; i < mItemList.Count; i++)
 		{
 			mItemList[i].GetComponent<UIItemCardMng>().mItemSelect.SetActive(true);

@@ -28,6 +28,7 @@ public class UIInGameToastMessage : MonoBehaviour
 			break;
 		}
 		base.gameObject.transform.DOLocalMove(new Vector3(0f, 300f, 0f), 0.8f, true);
+		CancelInvoke("EndToastMessage");
 		Invoke("EndToastMessage", 2.5f);
 	}
 

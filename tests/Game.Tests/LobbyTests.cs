@@ -131,18 +131,21 @@ public class LobbyTests
 		Assert.True(mLobby.mQuestAlarm.activeSelf);
 		Program.Run("tap UIMainLobbyMng.OnOpenQuest");
 		var rows = Rows<UIQuestItemMng>(mLobby.mQuestObj);
-		Assert.Equal(new[] { "Quest_Type_1", "Quest_Type_2" }, rows.Select(r => r.mQuestTypeText.text));
-		Assert.Equal(new[] { "1/1", "42/100" }, rows.Select(r => r.mProgressBarText.text));
-		Assert.Equal(new[] { true, false }, rows.Select(r => r.mCompleteBtn.activeSelf));
+		Assert.Equal(new[] { "Quest_Type_1", "Quest_Type_2", "Quest_Type_3" }, rows.Select(r => r.mQuestTypeText.text));
+		Assert.Equal(new[] { "1/1", "42/100", "41/50" }, rows.Select(r => r.mProgressBarText.text));
+		Assert.Equal(new[] { true, false, false }, rows.Select(r => r.mCompleteBtn.activeSelf));
 		Assert.Equal(0.42f, rows[1].mProgressBar.value, 3);
 		Program.Run("tap UIQuestItemMng.GetQuestComplete");
 		Program.Run("wait 0.5");
 		Assert.StartsWith("UserQuestComplete quest_no=1 ", Last);
-		Assert.Equal(new[] { "Quest_2", "Quest_1" }, rows.Select(r => r.mQuestTitle.text));
+		Assert.Equal(new[] { "Quest_2", "Quest_3", "Quest_1" }, rows.Select(r => r.mQuestTitle.text));
 		Assert.True(rows[0].mReward2.gameObject.activeSelf);
 		Assert.Equal(" x 2", rows[0].mReward2Count.text);
-		Assert.Equal("Quest_Button_2", rows[1].mCompleteBtnText.text);
+		Assert.Equal("Quest_Button_2", rows[2].mCompleteBtnText.text);
+		Assert.False(rows[2].mCompleteBtn.GetComponent<BoxCollider>().enabled);
 		Assert.False(mLobby.mQuestAlarm.activeSelf);
+		rows[2].SetQuestInfo(new QuestInfo { quest_no = 4, quest_category = 1, now_count = 1, complete_count = 1 });
+		Assert.True(rows[2].mCompleteBtn.GetComponent<BoxCollider>().enabled);
 	}
 
 	[Fact]
@@ -166,6 +169,11 @@ public class LobbyTests
 		Assert.False(DataMng.instance.IsTwohand());
 		Program.Run("tap mEquipLeftHand/UIItemCardMng.OnItemCardSelect");
 		Assert.Equal("item_802", rank.mUiItemDetailInfoMng.mItemName.text);
+		Program.Run("tap UIRankPopupMng.OnTab3Select");
+		Program.Run("wait 0.5");
+		Assert.Single(GameServer.Log, l => l.StartsWith("UserRankSearch battle_type=3 "));
+		Assert.Equal("Aria -", rank.mMyRankListItemMng.mUserNickname.text + " " + rank.mMyRankListItemMng.mUserRank.text);
+		Assert.Empty(Rows<UIRankListItem>(rank.mRankWarpContent.gameObject));
 	}
 
 	[Fact]

@@ -18,7 +18,7 @@ public class TitleTests
 		Assert.Equal(2, MetadataContainer.instance.EquipMetas[802].type);
 		Assert.Equal(10, MetadataContainer.instance.StageInfo.Count);
 		Assert.StartsWith("version", GameServer.Log[0]);
-		Assert.StartsWith("UserLogin user_id=", GameServer.Log[1]);
+		Assert.Equal("UserLogin user_id=" + SystemInfo.deviceUniqueIdentifier, GameServer.Log[1]);
 	}
 
 	[Fact]

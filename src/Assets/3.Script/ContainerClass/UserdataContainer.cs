@@ -15,7 +15,9 @@ public class UserdataContainer
     //랭킹 조회시 정보
     public PlayerInfo RankUserInfo = new PlayerInfo();
 
+    [XmlIgnore]
     public Dictionary<int, Equipment> PlayerEquipment = new Dictionary<int, Equipment>();
+	[XmlIgnore]
 	public Dictionary<int, UserSkillnfo> PlayerSkills = new Dictionary<int, UserSkillnfo>();
 
 	public List<Equipment> Equip = new List<Equipment>();
@@ -27,9 +29,13 @@ public class UserdataContainer
 
     public UserCashItemPurchaseInfo CashPurchaseInfo = null;
 
+    [XmlIgnore]
     public Dictionary<int, CompletionItemInfo> mCompletionItemInfo = new Dictionary<int, CompletionItemInfo>();
+    [XmlIgnore]
     public Dictionary<int, UserShopPurchaseInfo> mUserShopPurchaseInfo = new Dictionary<int, UserShopPurchaseInfo>();
+    [XmlIgnore]
     public Dictionary<int, QuestInfo> UserQuestInfo = new Dictionary<int, QuestInfo>();
+    [XmlIgnore]
     public Dictionary<int, MessageListInfo> UserMessageInfo = new Dictionary<int, MessageListInfo>();
 
     public int mServerResult = 0;
@@ -243,6 +249,7 @@ public class UserdataContainer
         {
             if (instance.SkillInfo != null)
                 instance.SkillInfo.Clear();
+            instance.PlayerSkills.Clear();
 
             for (int i = 0; i < mResponseData.Count; i++)
             {

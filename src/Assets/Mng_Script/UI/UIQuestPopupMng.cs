@@ -125,7 +125,7 @@ public class UIQuestPopUpMng : MonoBehaviour {
         Transform containerTr = mQuestWarpContent.transform;
 
         // 지정된 개수만큼의 Row를 미리 생성한다. ( default 8개 )
-        GameObject ItemRow = new GameObject();
+        GameObject ItemRow = null;
         GameObject ItemObj;
         Transform Item;
         int RowCnt = mItemDefaultRowCount;
@@ -231,7 +231,7 @@ public class UIQuestPopUpMng : MonoBehaviour {
                         nowCount = UserdataContainer.instance.PlayerInfo.weekly_play_count;
                         break;
                     case 3: // 계정 시작
-                        nowCount = UserdataContainer.instance.PlayerInfo.today_play_count;
+                        nowCount = UserdataContainer.instance.PlayerInfo.total_play_count;
                         break;
                 }
                 break;

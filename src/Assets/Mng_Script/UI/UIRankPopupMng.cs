@@ -27,6 +27,7 @@ public class UIRankPopupMng : MonoBehaviour {
     private int mItemNowRowCount;               // 현재 생성 된 Row 카운트. (행이 추가 될 때 마다 늘어남.
 
     private int mTabIndex;
+    private bool[] mRankLoaded = new bool[4];
 
     public UILabel mPopupTitle;
     public UILabel mPopupExplain;
@@ -109,9 +110,9 @@ public class UIRankPopupMng : MonoBehaviour {
 
     private void DataRefresh()
     {
-        if( (mTabIndex == 1 && mRankList1.Count == 0) ||
-            (mTabIndex == 2 && mRankList2.Count == 0) ||
-            (mTabIndex == 3 && mRankList3.Count == 0) )
+        if( (mTabIndex == 1 && mRankLoaded[1] == false) ||
+            (mTabIndex == 2 && mRankLoaded[2] == false) ||
+            (mTabIndex == 3 && mRankLoaded[3] == false) )
         {
             RankDataSearchProc();
         }
@@ -123,21 +124,21 @@ public class UIRankPopupMng : MonoBehaviour {
             switch (mTabIndex)
             {
                 case 1:
-                    mMyRank = mMyRank1.DeepCopy();
+                    mMyRank = mMyRank1 == null ? null : mMyRank1.DeepCopy();
                     for (int i = 0; i < mRankList1.Count; i++)
                     {
                         mRankList.Add(mRankList1[i].DeepCopy());
                     }
                     break;
                 case 2:
-                    mMyRank = mMyRank2.DeepCopy();
+                    mMyRank = mMyRank2 == null ? null : mMyRank2.DeepCopy();
                     for (int i = 0; i < mRankList2.Count; i++)
                     {
                         mRankList.Add(mRankList2[i].DeepCopy());
                     }
                     break;
                 case 3:
-                    mMyRank = mMyRank3.DeepCopy();
+                    mMyRank = mMyRank3 == null ? null : mMyRank3.DeepCopy();
                     for (int i = 0; i < mRankList3.Count; i++)
                     {
                         mRankList.Add(mRankList3[i].DeepCopy());
@@ -192,7 +193,7 @@ public class UIRankPopupMng : MonoBehaviour {
         Transform containerTr = mRankWarpContent.transform;
 
         // 지정된 개수만큼의 Row를 미리 생성한다. ( default 7개 )
-        GameObject ItemRow = new GameObject();
+        GameObject ItemRow = null;
         GameObject ItemObj;
         Transform Item;
         int RowCnt = mItemDefaultRowCount;
@@ -290,6 +291,7 @@ public class UIRankPopupMng : MonoBehaviour {
                 }
             }
         }
+        mRankLoaded[mTabIndex] = true;
 
         DataRefresh();
     }
@@ -337,7 +339,7 @@ public class UIRankPopupMng : MonoBehaviour {
     public void ShowTargetUserEquipInfo()
     {
         Debug.Log(UserdataContainer.instance.RankUserEquipInfo.Count);
-        if (UserdataContainer.instance.RankUserEquipInfo.Count > 0)
+        if (UserdataContainer.instance.RankUserEquipInfo != null)
         {
             ChangeEquipInfo(Constant.EquipState.EquipHead, null);
             ChangeEquipInfo(Constant.EquipState.EquipChest, null);

@@ -155,6 +155,12 @@ public class UIItemDetailInfoMng : MonoBehaviour
                 targetItemValue.option_id = mTargetItemInfo.option_id7;
                 targetItemValue.option_value = mTargetItemInfo.option_val7;
                 targetOption.Add(targetItemValue);
+                targetItemValue.option_id = mTargetItemInfo.option_id8;
+                targetItemValue.option_value = mTargetItemInfo.option_val8;
+                targetOption.Add(targetItemValue);
+                targetItemValue.option_id = mTargetItemInfo.option_id9;
+                targetItemValue.option_value = mTargetItemInfo.option_val9;
+                targetOption.Add(targetItemValue);
             }
 
             mItemCardMng.SetItemCardInfo(mItemInfo, Constant.EquipState.Temp);

@@ -84,7 +84,7 @@ public class UIMailPopUpMng : MonoBehaviour {
 
     public void MailListInit()
     {
-        GameObject temp_go = new GameObject();
+        GameObject temp_go = null;
         Transform temp_tr = mMailWarpContent.transform;
         GameObject temp_rowGo = null;
         Transform temp_rowTr1 = null;

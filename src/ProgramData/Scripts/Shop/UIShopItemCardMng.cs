@@ -183,7 +183,7 @@ public class UIShopItemCardMng : MonoBehaviour
 
 	string GetThousandCommaText (int data)
 	{
-		return string.Format ("{0:#,###}", data);
+		return string.Format ("{0:#,##0}", data);
 	}
 
 	public void OnItemDetailInfo ()

@@ -206,7 +206,7 @@ public class UIInventoryMng : MonoBehaviour
 
         for(int i = 0; i < mMaterialSelectDB.Count; i++)
         {
-            if (mMaterialSelectDB[i] > 0)
+            if (mMaterialSelectDB[i] >= 0)
             {
                 switch (i)
                 {
@@ -648,7 +648,7 @@ public class UIInventoryMng : MonoBehaviour
 
     public void ItemInventoryInit()
     {
-        GameObject mItemListTablePool = new GameObject();
+        GameObject mItemListTablePool = null;
         GameObject itemCardPool;
         Transform mItemTableTrans;
 
@@ -888,7 +888,7 @@ public class UIInventoryMng : MonoBehaviour
     {
         if(mInventoryMode == Constant.InventoryMode.ItemEquipMode)
         {
-            if(afterItemInfo == null && mSelectItemArrayIndex > 0)
+            if(afterItemInfo == null && mSelectItemArrayIndex >= 0)
             {
                 afterItemInfo = mPlayerInventoryDB[mSelectItemArrayIndex];
             }
@@ -1387,7 +1387,7 @@ public class UIInventoryMng : MonoBehaviour
             MaterialSlotInit();
             for (int i = 0; i < mMaterialSelectDB.Count; i++)
             {
-                if (mMaterialSelectDB[i] > 0)
+                if (mMaterialSelectDB[i] >= 0)
                 {
                     switch (i)
                     {

@@ -470,6 +470,6 @@ public class UIPopUpMng : MonoBehaviour {
 
 	/// <summary> 천단위 서식 </summary>
 	private string GetThousandCommaText(int data) {
-		return string.Format("{0:#,###}", data);
+		return string.Format("{0:#,##0}", data);
 	}
 }

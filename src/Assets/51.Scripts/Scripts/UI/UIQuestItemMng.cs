@@ -71,6 +71,7 @@ public class UIQuestItemMng : MonoBehaviour {
 			if(mQuestInfo.now_count >= mQuestInfo.complete_count) {
 				mProgressBar.gameObject.SetActive(false);
 				mCompleteBtn.SetActive(true);
+				mCompleteBtn.GetComponent<BoxCollider>().enabled = true;
 				if(mQuestInfo.complete_flag == 2) {
 					mCompleteBtn.GetComponent<BoxCollider>().enabled = false;
 					mCompleteBtnText.text = Constant.LoadLanguageText("Quest_Button_2");

@@ -397,7 +397,7 @@ public class UIMng : MonoBehaviour, IObserver {
     public void SetUserLogin(){
         WWWForm dataBuilder = new WWWForm();
 
-        dataBuilder.AddField("user_id", SystemInfo.deviceUniqueIdentifier.GetHashCode().ToString());
+        dataBuilder.AddField("user_id", SystemInfo.deviceUniqueIdentifier);
 
         NetworkMng.instance.OnServerRequest(Constant.ServerRequestType.UserLogin, dataBuilder);
     }

@@ -20,6 +20,7 @@ public class PlayerInfo
 
 	public int today_play_count;
 	public int weekly_play_count;
+	public int total_play_count;
 	public int today_moster_kill_count;
 	public int weekly_moster_kill_count;
 	public int total_moster_kill_count;

@@ -339,7 +339,7 @@ public class UIShopSmithMng : MonoBehaviour, IObserver
     /// <summary>
     /// 강화 재료 아이템 선택 리스트
     /// 아이템 리스트에서 체크 된 아이템은 int형으로 변환되어 저장됨 같은 아이템을 강화할 재료로 선택 할 수 없기 때문에
-    /// mSelectitemInfo의 inven_id로는 구별하기 어려워 사용 아이템 갯수를 표시 하기 위한 용도로 사용함, 체크 되지 않은 아이템은 0으로 리스트에 저장됨
+    /// mSelectitemInfo의 inven_id로는 구별하기 어려워 사용 아이템 갯수를 표시 하기 위한 용도로 사용함, 체크 된 아이템의 배열 번호만 0부터 리스트에 저장됨
     /// </summary>
     public void MaterialSelect(List<int> materialList)
     {
@@ -352,7 +352,7 @@ public class UIShopSmithMng : MonoBehaviour, IObserver
 
         for (int i = 0; i < materialList.Count; i++)
         {
-            if (materialList[i] > 0)
+            if (materialList[i] >= 0)
             {
                 switch (i)
                 {
@@ -375,7 +375,7 @@ public class UIShopSmithMng : MonoBehaviour, IObserver
                 num++;
             }
         }
-        if (num > 0)
+        if (mSelectitemInfo != null)
         {
             if (mSelectitemInfo.level == 0)
             {

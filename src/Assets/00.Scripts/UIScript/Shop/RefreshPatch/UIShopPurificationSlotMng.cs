@@ -41,8 +41,8 @@ public class UIShopPurificationSlotMng : MonoBehaviour {
 		if (mSlotCompleteTime > currentTime && !mIsComplete)
 		{
 			mRemainTime.text = string.Format("{0:D2}:{1:D2}:{2:D2}", 
-            (mSlotCompleteTime - currentTime).Hours, (mSlotCompleteTime - currentTime).Minutes, (mSlotCompleteTime - currentTime).Seconds);
-			mNeedGem = ((mSlotCompleteTime - currentTime).Hours * 60) + (mSlotCompleteTime - currentTime).Minutes + 1;
+            (int)(mSlotCompleteTime - currentTime).TotalHours, (mSlotCompleteTime - currentTime).Minutes, (mSlotCompleteTime - currentTime).Seconds);
+			mNeedGem = ((int)(mSlotCompleteTime - currentTime).TotalHours * 60) + (mSlotCompleteTime - currentTime).Minutes + 1;
             mRemainNeedGem.text = mNeedGem.ToString();
 		}else if (!mIsComplete)
 		{
