@@ -38,7 +38,7 @@ public class CombatTests
 			m.option_id3 = 15; m.option_val3 = 2;
 		}
 		foreach (string m in new[] { "Monster0101", "Monster0201", "Monster05" + stage.ToString("D2") }) Monster(m, "Attack1:Monster_Hit");
-		Anims("Player", "Attack1_Fist:Hit", "Attack2_Fist:Hit", "Skill2_Fist:Hit", "Skill4_Fist:Hit");
+		Anims("Player", "Attack1_Fist:Hit", "Attack2_Fist:Hit", "Skill2_Fist:Hit", "Skill4_Fist:Hit", "Skill6_Fist:Hit");
 		for (int i = 0; i < 4; i++)
 		{
 			UserdataContainer.instance.DropItemInfo.Add(new InGameInfoDropItems { tid = i + 1, id = 101 + i, gid = i });
@@ -214,6 +214,24 @@ public class CombatTests
 	}
 
 	[Fact]
+	public void AStunnedMonsterPlaysItsOwnStunAnimation()
+	{
+		Fight();
+		Gear(13, 1);
+		Resources.Load<GameObject>("Monster0101").GetComponentInChildren<SkeletonAnimation>(true).skeletonDataAsset.GetSkeletonData(false).Animations.Add(new Spine.Animation("Stuned", 0.5f));
+		Object.Instantiate(Resources.Load<GameObject>("Monster0201"));
+		MonTile();
+		EngineHost.Run(4.5f);
+		MonCtrl mon = Mons.Single(m => m.name.StartsWith("Monster0101"));
+
+		Walk(1, 0.3f);
+		string playing = null;
+		mon.spineAnimationState.Complete += e => playing = e.Animation.name;
+		EngineHost.Run(1f);
+		Assert.Equal("Stuned", playing);
+	}
+
+	[Fact]
 	public void ActiveSkillsSpendTheManaTheirMetaAsks()
 	{
 		Fight();
@@ -235,6 +253,21 @@ public class CombatTests
 		Assert.False(Stage.Player.TrySkill(1));
 		Assert.Equal("Toast_21", Hud.mToastText.text);
 		Assert.Equal(28, DataMng.instance.GetMp());
+	}
+
+	[Fact]
+	public void ABuffInTheSecondSlotAloneEndsWhenTheManaRunsOut()
+	{
+		Fight();
+		UserdataContainer.instance.SkillInfo.Add(new UserSkillnfo { skill_no = 6, skill_level = 1, equip_slot = 2 });
+		EngineHost.Run(4.5f);
+
+		Assert.True(Stage.Player.TrySkill(1));
+		EngineHost.Run(0.5f);
+		Assert.True(Hud.mBattleSkillActive[1].activeSelf);
+		EngineHost.Run(4f);
+		Assert.False(Hud.mBattleSkillActive[1].activeSelf);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -385,6 +418,35 @@ public class CombatTests
 		EngineHost.Run(3f);
 		Assert.False(mon.gameObject.activeSelf);
 		Assert.Equal(pet.PetAttackOriginPos.position.x, pet.PetAttack.transform.position.x, 3);
+	}
+
+	// A battle that ends while the pets wait for their next round, then one that ends and another that starts within a second.
+	[Fact]
+	public void PetsStopTheirRoundsWhenABattleEnds()
+	{
+		Fight();
+		EngineHost.Run(4.5f);
+		PetCtrl pet = EngineHost.Objects.First(g => g.name == "Pet(Clone)").GetComponent<PetCtrl>();
+		Stage.ActivatePet(Constant.MonsterType.PetAttack);
+		Stage.ActivatePet(Constant.MonsterType.PetHeal);
+		SkeletonAnimation claw = pet.PetAttack.GetComponentInChildren<SkeletonAnimation>();
+		claw.skeletonDataAsset.GetSkeletonData(false).Animations.Add(new Spine.Animation("Attack1", 0.2f));
+		int attacks = 0;
+		claw.AnimationState.Complete += e => attacks += e.Animation.name == "Attack1" ? 1 : 0;
+		DataMng.instance.SetHp(50);
+
+		Stage.PetBattleStart(1, Vector3.zero);
+		EngineHost.Run(0.3f);
+		Stage.PetBattleFinish(1);
+		EngineHost.Run(1f);
+		Assert.Equal(50, DataMng.instance.GetHp());
+		Stage.PetBattleStart(2, Vector3.zero);
+		EngineHost.Run(0.3f);
+		Stage.PetBattleFinish(2);
+		Stage.PetBattleStart(3, Vector3.zero);
+		EngineHost.Run(2.5f);
+		Assert.Equal(56, DataMng.instance.GetHp());
+		Assert.Equal(2, attacks);
 	}
 
 	[Fact]

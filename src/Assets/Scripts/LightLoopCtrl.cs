@@ -51,11 +51,14 @@ public class LightLoopCtrl : MonoBehaviour, IObserver {
   }
 
   public void TurnOff(bool force) {
-    if (DataMng.instance.GetSteps() + DataMng.LightSteps[2] < UserdataContainer.instance.InGameSettingInfo.step_count &&
+    if ((force || DataMng.instance.GetSteps() + DataMng.LightSteps[2] < UserdataContainer.instance.InGameSettingInfo.step_count) &&
        mLight != null) {
       for (int i=0; i<mParticles.Length; i++) {
         mParticles[i].Stop();
       }
+      mLight.DOKill();
+      mLight.enabled = false;
+      mCollider.enabled = false;
     }
   }
 

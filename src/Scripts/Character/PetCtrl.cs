@@ -18,6 +18,8 @@ public class PetCtrl : MonoBehaviour
 	private SkeletonAnimation skeletonAnimationPH;
 	private bool mIsHealing;
 	private bool mIsAttacking;
+	private Coroutine mHealCoroutine;
+	private Coroutine mAttackCoroutine;
 	private int mMonInstanceId;
 	private Vector3 mMonPos;
 	private Vector3 mOffsetPos = new Vector3 (0f, 0.05f, 0f);
@@ -122,13 +124,15 @@ public class PetCtrl : MonoBehaviour
 	}
 	private void healStart()
 	{
-		StopCoroutine (healing ());
-		StartCoroutine (healing ());
+		if (mHealCoroutine != null)
+			StopCoroutine (mHealCoroutine);
+		mHealCoroutine = StartCoroutine (healing ());
 	}
 	private void healFinish()
 	{
 		mIsHealing = false;
-		StopCoroutine (healing ());
+		if (mHealCoroutine != null)
+			StopCoroutine (mHealCoroutine);
 		skeletonAnimationPH.AnimationState.SetAnimation (0, IDLE_ANIMATION, true);
 	}
 	private IEnumerator healing()
@@ -140,20 +144,22 @@ public class PetCtrl : MonoBehaviour
 			skeletonAnimationPH.AnimationState.SetAnimation (0, IDLE_ANIMATION, true);
 		};
 		if (mIsHealing) {
-			StartCoroutine (healing ());
+			mHealCoroutine = StartCoroutine (healing ());
 		}
 	}
 
 	private void attackStart()
 	{
-		StopCoroutine (attacking ());
+		if (mAttackCoroutine != null)
+			StopCoroutine (mAttackCoroutine);
 		mIsAttacking = true;
-		StartCoroutine (attacking ());
+		mAttackCoroutine = StartCoroutine (attacking ());
 	}
 	private void attackFinish()
 	{
 		mIsAttacking = false;
-		StopCoroutine (attacking ());
+		if (mAttackCoroutine != null)
+			StopCoroutine (mAttackCoroutine);
 		skeletonAnimationPA.AnimationState.SetAnimation (0, IDLE_ANIMATION, true);
 
 	}
@@ -171,7 +177,7 @@ public class PetCtrl : MonoBehaviour
 			trackEntry.Complete +=  delegate {
 				skeletonAnimationPA.AnimationState.SetAnimation (0, IDLE_ANIMATION, true);
 			};
-			StartCoroutine (attacking ());
+			mAttackCoroutine = StartCoroutine (attacking ());
 		}
 	}
 }

@@ -182,17 +182,21 @@ public class StageMng : MonoBehaviour, IObserver
 
     int pickSmallMonster()
     {
-        int index = Random.Range(0, mSmallMonsters.Length - 1);
+        int index = Random.Range(0, mSmallMonsters.Length);
+        while (mSmallMonsters[index] == 0)
+            index = Random.Range(0, mSmallMonsters.Length);
         int retval = mSmallMonsters[index];
-        mSmallMonsters[index] = 1;
+        mSmallMonsters[index] = 0;
         return retval;
     }
 
     int pickBigMonster()
     {
-        int index = Random.Range(0, mBigMonsters.Length - 1);
+        int index = Random.Range(0, mBigMonsters.Length);
+        while (mBigMonsters[index] == 0)
+            index = Random.Range(0, mBigMonsters.Length);
         int retval = mBigMonsters[index];
-        mBigMonsters[index] = 1;
+        mBigMonsters[index] = 0;
         return retval;
     }
 

@@ -122,6 +122,8 @@ namespace DG.Tweening
 		static Vector3 L(Vector3 a, Vector3 b, float k) { return a + (b - a) * k; }
 		static float F(float a, float b, float k) { return a + (b - a) * k; }
 
+		public static int DOKill(this Component target, bool complete = false) { return DOTween.sAll.RemoveAll(t => t.mTarget == (Object)target); }
+
 		public static Tweener DOMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) { return DOTween.Make(t, () => t.position, v => t.position = v, endValue, duration, L); }
 		public static Tweener DOMoveY(this Transform t, float endValue, float duration, bool snapping = false)
 		{

@@ -135,7 +135,7 @@ public class StuffCtrl : MonoBehaviour, IAction, IObserver
     {
         skeletonAnimation = GetComponentInChildren<SkeletonAnimation>();
 
-        if (skeletonAnimation != null)
+        if (skeletonAnimation != null && skeletonAnimation.AnimationState != spineAnimationState)
         {
             skeleton = skeletonAnimation.Skeleton;
             spineAnimationState = skeletonAnimation.AnimationState;
@@ -744,7 +744,7 @@ public class StuffCtrl : MonoBehaviour, IAction, IObserver
         {
             if (mMonCtrl != null)
             {
-                int mTrapDistance = Mathf.FloorToInt(Vector2.Distance(transform.parent.position, StageMng.instance.Player.transform.position) * 10);
+                int mTrapDistance = Mathf.FloorToInt(Vector2.Distance(transform.parent.position, mMonCtrl.transform.position) * 10);
 
                 if (mTrapDistance != 3)
                 {

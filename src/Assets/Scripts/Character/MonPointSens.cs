@@ -18,10 +18,10 @@ public class MonPointSens : MonoBehaviour
 	}
 	private void OnTriggerEnter2D(Collider2D col)
 	{
-		if (mIdx < 4 && col.gameObject.name.Contains (mTileName)) {
+		if (mTileCount < 4 && col.gameObject.name.Contains (mTileName)) {
 			switch ((Constant.Tags)System.Enum.Parse (typeof(Constant.Tags), col.tag, true)) {
 			case Constant.Tags.Tile:
-				mColliders [mIdx] = col;
+				mColliders [mTileCount] = col;
 				mTileCount++;
 				break;
 			case Constant.Tags.Monster:
@@ -53,7 +53,8 @@ public class MonPointSens : MonoBehaviour
 	{
 		if (mColliders != null) {
 			for (int i = 0; i < mColliders.Length; i++) {
-				mColliders [i].gameObject.tag = Constant.Tags.Tile.ToString ();
+				if (mColliders [i] != null)
+					mColliders [i].gameObject.tag = Constant.Tags.Tile.ToString ();
 			}
 		}
 	}

@@ -30,6 +30,7 @@ public class ThemeCtrl : MonoBehaviour
 
 		if(ThemeNumber != prevNumber)
 		{
+			prevNumber = ThemeNumber;
 			apply();
 		}
 

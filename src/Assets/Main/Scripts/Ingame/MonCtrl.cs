@@ -45,9 +45,11 @@ public class MonCtrl : MonoBehaviour, IObserver, IAction
 	bool mIsAggro;
 	bool mIsBack;
 	bool mIsStun;
+	string mStunAnimation = STUN_ANIMATION;
 	bool mIsAbleSuicide;
 	bool mIsDying;
 	Coroutine mBleedCoroutine;
+	Coroutine mBattleCoroutine;
 	
 	bool mReflect;
 	bool mDefense;
@@ -137,7 +139,7 @@ public class MonCtrl : MonoBehaviour, IObserver, IAction
 			}
 		}
 		if (!exceptStun) {
-			MonCtrl.STUN_ANIMATION = MonCtrl.IDLE_ANIMATION;
+			mStunAnimation = MonCtrl.IDLE_ANIMATION;
 		}
 		ATTACK_ANIMATION = new string[mAttackCount];
 		for (int i = 1; i <= mAttackCount; i++) {
@@ -263,7 +265,7 @@ public class MonCtrl : MonoBehaviour, IObserver, IAction
 			}
 			
 			mMaxHp = (int)mMonsterOptions [(int)Options.MaxHP];
-			mAttackSpd = (int)mMonsterOptions [(int)Options.AttackSpeed];
+			mAttackSpd = mMonsterOptions [(int)Options.AttackSpeed];
 			mDamage = (int)mMonsterOptions [(int)Options.AttackDamage];
 			
 			if (mIsStageBoss) {
@@ -481,7 +483,7 @@ public class MonCtrl : MonoBehaviour, IObserver, IAction
 
 		yield return new WaitForSeconds (0.1f);
 		if (mIsAggro && !mIsStun) {
-			StartCoroutine (doBattle ());
+			mBattleCoroutine = StartCoroutine (doBattle ());
 		}
 	}
 
@@ -1021,7 +1023,7 @@ public class MonCtrl : MonoBehaviour, IObserver, IAction
             tEntry = spineAnimationState.SetAnimation( 0, MonCtrl.AWAKE_ANIMATION, false);
 			break;
 		case CharacterState.Stuned:
-            tEntry = spineAnimationState.SetAnimation(0, MonCtrl.STUN_ANIMATION, true);
+            tEntry = spineAnimationState.SetAnimation(0, mStunAnimation, true);
 			break;
 		case CharacterState.Heal:
 			break;
@@ -1034,10 +1036,11 @@ public class MonCtrl : MonoBehaviour, IObserver, IAction
 	{
 		mIsAggro = flag;
 		if (mIsAggro) {
-			StartCoroutine (doBattle ());
+			mBattleCoroutine = StartCoroutine (doBattle ());
 		} else {
 			mSign = 0;
-			StopCoroutine (doBattle ());
+			if (mBattleCoroutine != null)
+				StopCoroutine (mBattleCoroutine);
 			hideHPBar ();
 		}
 	}

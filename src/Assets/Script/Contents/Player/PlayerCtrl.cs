@@ -49,6 +49,7 @@ public class PlayerCtrl : MonoBehaviour, IObserver, IAction{
 	private bool[] mIsSkillBuff;
 	private Coroutine mBuffEffectCoroutine;
 	private Coroutine mBleedCoroutine;
+	private Coroutine[] mSkillTimerCoroutine = new Coroutine[3];
 
 	private bool mSkillLock;
 	private int mInputSkillIdx;
@@ -229,7 +230,7 @@ public class PlayerCtrl : MonoBehaviour, IObserver, IAction{
 	private void adjustOrder(float posY) {
 		mMeshRenderer.sortingOrder = (int) (posY*-100 + 10);
 
-		for (int i=0; i<2; i++) {
+		for (int i=0; i<3; i++) {
 			var childs = BuffTransArr[i].GetComponentsInChildren<ParticleSystemRenderer>();
 			foreach (var child in childs) {
 				child.sortingOrder = (int) (posY*-100 + 5);
@@ -398,7 +399,7 @@ public class PlayerCtrl : MonoBehaviour, IObserver, IAction{
 				switch (mEquipSkillInfo[mInputSkillIdx].skill_no) {
 				case (int)Constant.ActiveSkill.Smash:
 					if (isBuffActivate(Constant.ActiveSkill.BlessedWeapon))
-						situArr[idx].CallActions(Constant.ActionType.SkillSmash, minDmg*val*Constant.ActiveSkillMetas[(int)Constant.ActiveSkill.BlessedWeapon-1].GetVal(mEquipSkillInfo[mInputSkillIdx].skill_level));
+						situArr[idx].CallActions(Constant.ActionType.SkillSmash, minDmg*val*Constant.ActiveSkillMetas[(int)Constant.ActiveSkill.BlessedWeapon-1].GetVal(mEquipSkillInfo[1-mInputSkillIdx].skill_level));
 					else
 						situArr[idx].CallActions(Constant.ActionType.SkillSmash, minDmg*val);
 
@@ -406,7 +407,7 @@ public class PlayerCtrl : MonoBehaviour, IObserver, IAction{
 					break;
 				case (int)Constant.ActiveSkill.Thrust:
 					if (isBuffActivate(Constant.ActiveSkill.BlessedWeapon))
-						situArr[idx].CallActions(Constant.ActionType.SkillThrust, minDmg*Constant.ActiveSkillMetas[(int)Constant.ActiveSkill.BlessedWeapon-1].GetVal(mEquipSkillInfo[mInputSkillIdx].skill_level));
+						situArr[idx].CallActions(Constant.ActionType.SkillThrust, minDmg*Constant.ActiveSkillMetas[(int)Constant.ActiveSkill.BlessedWeapon-1].GetVal(mEquipSkillInfo[1-mInputSkillIdx].skill_level));
 					else
 						situArr[idx].CallActions(Constant.ActionType.SkillThrust, minDmg);
 					break;
@@ -415,15 +416,15 @@ public class PlayerCtrl : MonoBehaviour, IObserver, IAction{
 					break;
 				case (int)Constant.ActiveSkill.BlessedWeapon:
 					applyBuff(Constant.ActiveSkill.BlessedWeapon, true);
-					StartCoroutine(SkillTimer(Constant.ActiveSkill.BlessedWeapon));
+					mSkillTimerCoroutine[(int)Constant.ActiveSkill.BlessedWeapon-6] = StartCoroutine(SkillTimer(Constant.ActiveSkill.BlessedWeapon));
 					break;
 				case (int)Constant.ActiveSkill.BlessedArmor:
 					applyBuff(Constant.ActiveSkill.BlessedArmor, true);
-					StartCoroutine(SkillTimer(Constant.ActiveSkill.BlessedArmor));
+					mSkillTimerCoroutine[(int)Constant.ActiveSkill.BlessedArmor-6] = StartCoroutine(SkillTimer(Constant.ActiveSkill.BlessedArmor));
 					break;
 				case (int)Constant.ActiveSkill.Fury:
 					applyBuff(Constant.ActiveSkill.Fury, true);
-					StartCoroutine(SkillTimer(Constant.ActiveSkill.Fury));
+					mSkillTimerCoroutine[(int)Constant.ActiveSkill.Fury-6] = StartCoroutine(SkillTimer(Constant.ActiveSkill.Fury));
 					break;
 				}
 			}
@@ -452,12 +453,12 @@ public class PlayerCtrl : MonoBehaviour, IObserver, IAction{
 		if (useMp(false, secMp) && isBuffActivate(skillType)) {
 			yield return new WaitForSeconds(1.0f);
 			if (isBuffActivate(skillType)) {
-				StartCoroutine( SkillTimer(skillType) );
+				mSkillTimerCoroutine[(int)skillType-6] = StartCoroutine( SkillTimer(skillType) );
 			}
 		}
 		else {
 			applyBuff(skillType, false);
-			if ( mEquipSkillInfo[0].skill_no == (int)skillType ) {
+			if ( mEquipSkillInfo[0] != null && mEquipSkillInfo[0].skill_no == (int)skillType ) {
 				StageMng.instance.PlayerUI.OnActiveSkillBtn(0,false);
 			}
 			else {
@@ -655,7 +656,7 @@ public class PlayerCtrl : MonoBehaviour, IObserver, IAction{
 		          mEquipSkillInfo[idx].skill_no == (int)Constant.ActiveSkill.Fury)	 {
 			if (isBuffActivate((Constant.ActiveSkill)mEquipSkillInfo[idx].skill_no)) {
 				StageMng.instance.PlayerUI.OnActiveSkillBtn(idx,false);
-				StopCoroutine(SkillTimer((Constant.ActiveSkill)mEquipSkillInfo[idx].skill_no));
+				StopCoroutine(mSkillTimerCoroutine[mEquipSkillInfo[idx].skill_no-6]);
 				applyBuff((Constant.ActiveSkill)mEquipSkillInfo[idx].skill_no, false);
 				return true;
 			}
@@ -954,7 +955,7 @@ public class PlayerCtrl : MonoBehaviour, IObserver, IAction{
 		yield return new WaitForSeconds(sec);
 		CallAction(action, data);
 
-		mMoveLock = false;
+		mMoveLock = mCurrentState.Equals(Constant.CharacterState.Die);
 	}
 
 	public void ForceLockByTime(float time) {
