@@ -110,9 +110,7 @@ public class UIRankPopupMng : MonoBehaviour {
 
     private void DataRefresh()
     {
-        if( (mTabIndex == 1 && mRankLoaded[1] == false) ||
-            (mTabIndex == 2 && mRankLoaded[2] == false) ||
-            (mTabIndex == 3 && mRankLoaded[3] == false) )
+        if( mRankLoaded[mTabIndex] == false )
         {
             RankDataSearchProc();
         }
