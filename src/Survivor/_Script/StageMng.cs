@@ -91,6 +91,7 @@ public class StageMng : MonoBehaviour, IObserver
     Vector2									mClosedBgPos;
 
     GameObject[][]							mGold;
+    Coroutine[,]							mGoldCoroutine = new Coroutine[2, 5];
 
     List<Vector2>							mExistPos;
     List<GameObject>[]						mExistMap;
@@ -287,7 +288,7 @@ public class StageMng : MonoBehaviour, IObserver
     {
         if (UserdataContainer.instance.InGameSettingInfo.game_mode == (int)Constant.IGGameMode.dungeon)
         {
-            return Random.Range((int)Constant.DungeonMonsterIndex.bee, (int)Constant.DungeonMonsterIndex.kamikaze);
+            return Random.Range((int)Constant.DungeonMonsterIndex.bee, (int)Constant.DungeonMonsterIndex.kamikaze + 1);
         }
 
         float percent = Random.Range(0f, 1f);
@@ -927,7 +928,9 @@ public class StageMng : MonoBehaviour, IObserver
 		mGold[direct][idx].transform.position = pos;
 		mGold[direct][idx].gameObject.SetActive(true);
 
-        StartCoroutine(deactiveGold(direct, idx));
+        if (mGoldCoroutine[direct, idx] != null)
+            StopCoroutine(mGoldCoroutine[direct, idx]);
+        mGoldCoroutine[direct, idx] = StartCoroutine(deactiveGold(direct, idx));
     }
 
     IEnumerator deactiveGold(int direct, int idx)

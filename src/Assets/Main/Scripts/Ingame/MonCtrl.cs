@@ -330,7 +330,7 @@ public class MonCtrl : MonoBehaviour, IObserver, IAction
 		hideHPBar ();
 
 		if (mText != null) {
-			Destroy (mText);
+			Destroy (mText.GetComponentInParent<UIFollowTarget> ().gameObject);
 		}
 		transform.localScale = mScaleVal;
 		
@@ -522,7 +522,7 @@ public class MonCtrl : MonoBehaviour, IObserver, IAction
 	{
 		yield return new WaitForSeconds (0.01f);
 		if (this.gameObject.activeSelf && mHPProgressCtrl != null) {
-			mHPProgressCtrl.gameObject.SetActive (false);
+			Destroy (mHPProgressCtrl.GetComponentInParent<UIFollowTarget> ().gameObject);
 			mHPProgressCtrl = null;
 		}
 
@@ -711,7 +711,7 @@ public class MonCtrl : MonoBehaviour, IObserver, IAction
 	private void hideHPBar ()
 	{
 		if (mHPProgressCtrl != null) {
-			mHPProgressCtrl.gameObject.SetActive (false);
+			Destroy (mHPProgressCtrl.GetComponentInParent<UIFollowTarget> ().gameObject);
 			mHPProgressCtrl = null;
 		}
 	}
