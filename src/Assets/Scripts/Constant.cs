@@ -77,22 +77,13 @@ public static class Constant
 
 	public enum PopupButtonView { IsOK, IsYesNo, IsBuy }
 
-	public static class PopUpType
-	{
-		public const PopupButtonView Type1 = PopupButtonView.IsOK;
-	}
-
 	public static class PopUpMode
 	{
 		public const int Cost_Error = 3;
-		public const int NotEmptySlot = 5;
-		public const int Common_Error = 26;
-	}
-
-	public static class PopupMode
-	{
 		public const int GemLack = 4;
+		public const int NotEmptySlot = 5;
 		public const int PurificationConfirm = 7;
+		public const int Common_Error = 26;
 	}
 
 	public enum SoundType

@@ -177,7 +177,7 @@ public class UIShopPurificationMng : MonoBehaviour, IObserver {
         }
         else
         {
-			mUiShopMng.mUiMng.OnPopUpOpen(Constant.PopupMode.PurificationConfirm,
+			mUiShopMng.mUiMng.OnPopUpOpen(Constant.PopUpMode.PurificationConfirm,
 			                              Constant.DataEvent.None, Constant.MoneyType.Gem, mNeedGem, 0, 0.0f);
         }
     }
@@ -193,7 +193,7 @@ public class UIShopPurificationMng : MonoBehaviour, IObserver {
 
             if (mIsQuickComplete == 1 && UserdataContainer.instance.PlayerInfo.gem < mNeedGem)
             {
-                mUiShopMng.mUiMng.OnPopUpOpen(Constant.PopupMode.GemLack, Constant.DataEvent.None, Constant.MoneyType.None, 0, 0, 0.0f);
+                mUiShopMng.mUiMng.OnPopUpOpen(Constant.PopUpMode.GemLack, Constant.DataEvent.None, Constant.MoneyType.None, 0, 0, 0.0f);
                 return;
             }
 

@@ -109,7 +109,7 @@ public class UIMng : MonoBehaviour, IObserver {
                             mPopupMng.OnYes();
                         }
                         else{
-                            if(mPopupMng.GetPopupType() == Constant.PopUpType.Type1){
+                            if(mPopupMng.GetPopupType() == Constant.PopupButtonView.IsOK){
                                 mPopupMng.OnOk();
                             }
                             else{
@@ -146,7 +146,7 @@ public class UIMng : MonoBehaviour, IObserver {
                         }
                     }
                     else if(mUiPopup.activeSelf){
-                        if(mPopupMng.GetPopupType() == Constant.PopUpType.Type1){
+                        if(mPopupMng.GetPopupType() == Constant.PopupButtonView.IsOK){
                             mPopupMng.OnOk();
                         }
                         else{
