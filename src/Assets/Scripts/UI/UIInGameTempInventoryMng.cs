@@ -164,31 +164,31 @@ public class UIInGameTempInventoryMng : MonoBehaviour
 			return;
 		}
 		GameObject go = null;
-		int num = 0;
+		int rowNo = 0;
 		for (int i = 0; i < mMaxViewRows * mMaxColumItemCount; i++)
 		{
 			if (i % mMaxColumItemCount == 0 || i == 0)
 			{
-				num++;
-				go = UnityEngine.Object.Instantiate(mItemTable);
-				go.name = $"{go.name}_{num}";
-				Transform transform = go.transform;
-				transform.parent = mItemWrapContent.transform;
-				transform.localPosition = Vector3.zero;
-				transform.localRotation = Quaternion.identity;
-				transform.localScale = Vector3.one;
+				rowNo++;
+				go = Instantiate(mItemTable);
+				go.name = $"{go.name}_{rowNo}";
+				Transform rowTr = go.transform;
+				rowTr.parent = mItemWrapContent.transform;
+				rowTr.localPosition = Vector3.zero;
+				rowTr.localRotation = Quaternion.identity;
+				rowTr.localScale = Vector3.one;
 			}
-			GameObject gameObject = UnityEngine.Object.Instantiate(mItemCard);
-			gameObject.name = string.Format("{0}_{1}", gameObject.name, i);
-			gameObject.GetComponent<UIItemCardMng>().mUiInGameTempInventoryMng = this;
-			gameObject.GetComponent<UIItemCardMng>().SetItemCardInfo(null, Constant.EquipState.Temp);
-			Transform transform2 = gameObject.transform;
-			transform2.parent = go.transform;
-			transform2.localPosition = Vector3.zero;
-			transform2.localRotation = Quaternion.identity;
-			transform2.localScale = Vector3.one;
-			gameObject.SetActive(false);
-			mItemList.Add(gameObject);
+			GameObject card = Instantiate(mItemCard);
+			card.name = string.Format("{0}_{1}", card.name, i);
+			card.GetComponent<UIItemCardMng>().mUiInGameTempInventoryMng = this;
+			card.GetComponent<UIItemCardMng>().SetItemCardInfo(null, Constant.EquipState.Temp);
+			Transform cardTr = card.transform;
+			cardTr.parent = go.transform;
+			cardTr.localPosition = Vector3.zero;
+			cardTr.localRotation = Quaternion.identity;
+			cardTr.localScale = Vector3.one;
+			card.SetActive(false);
+			mItemList.Add(card);
 		}
 		mItemWrapContent.minIndex = -1;
 		mItemWrapContent.maxIndex = 0;
@@ -198,40 +198,40 @@ public class UIInGameTempInventoryMng : MonoBehaviour
 
 	private void SetDropItemList(GameObject itemObj, int wrapIndex, int realIndex)
 	{
-		int num = Mathf.Abs(realIndex) + 1;
-		int num2 = num * mMaxColumItemCount;
-		int num3 = 0;
-		for (int num4 = num2 - mMaxColumItemCount; num4 < num2; num4++)
+		int row = Mathf.Abs(realIndex) + 1;
+		int rowEnd = row * mMaxColumItemCount;
+		int column = 0;
+		for (int itemIdx = rowEnd - mMaxColumItemCount; itemIdx < rowEnd; itemIdx++)
 		{
-			GameObject gameObject;
-			if (num4 < mDropItem.Count)
+			GameObject card;
+			if (itemIdx < mDropItem.Count)
 			{
-				gameObject = itemObj.transform.GetChild(num3).gameObject;
-				if (mDropItem[num4].g_flag == 1)
+				card = itemObj.transform.GetChild(column).gameObject;
+				if (mDropItem[itemIdx].g_flag == 1)
 				{
 					Equipment equipment = new Equipment();
-					equipment.array_id = num4;
-					equipment.inven_id = mDropItem[num4].tid;
-					equipment.id = mDropItem[num4].id;
-					equipment.grade = mDropItem[num4].gid;
-					equipment.state = 200;
+					equipment.array_id = itemIdx;
+					equipment.inven_id = mDropItem[itemIdx].tid;
+					equipment.id = mDropItem[itemIdx].id;
+					equipment.grade = mDropItem[itemIdx].gid;
+					equipment.state = (int)Constant.EquipState.Temp;
 					equipment.identify = 1;
-					gameObject.GetComponent<UIItemCardMng>().SetItemCardInfo(equipment, IsComplete ? Constant.EquipState.TempStorage : Constant.EquipState.Inven);
-					gameObject.SetActive(true);
+					card.GetComponent<UIItemCardMng>().SetItemCardInfo(equipment, IsComplete ? Constant.EquipState.TempStorage : Constant.EquipState.Inven);
+					card.SetActive(true);
 				}
 				else
 				{
-					gameObject.GetComponent<UIItemCardMng>().SetItemCardInfo(null, Constant.EquipState.Temp);
-					gameObject.SetActive(false);
+					card.GetComponent<UIItemCardMng>().SetItemCardInfo(null, Constant.EquipState.Temp);
+					card.SetActive(false);
 				}
 			}
 			else
 			{
-				gameObject = itemObj.transform.GetChild(num3).gameObject;
-				gameObject.GetComponent<UIItemCardMng>().SetItemCardInfo(null, Constant.EquipState.Temp);
-				gameObject.SetActive(false);
+				card = itemObj.transform.GetChild(column).gameObject;
+				card.GetComponent<UIItemCardMng>().SetItemCardInfo(null, Constant.EquipState.Temp);
+				card.SetActive(false);
 			}
-			num3++;
+			column++;
 		}
 	}
 
@@ -261,8 +261,8 @@ public class UIInGameTempInventoryMng : MonoBehaviour
 			{
 				continue;
 			}
-			InGameInfoDropItems inGameInfoDropItems = UserdataContainer.instance.DropItemInfo[i];
-			switch (inGameInfoDropItems.gid)
+			InGameInfoDropItems dropItem = UserdataContainer.instance.DropItemInfo[i];
+			switch (dropItem.gid)
 			{
 			case 0:
 				mNormaItemGetCount++;
@@ -280,18 +280,18 @@ public class UIInGameTempInventoryMng : MonoBehaviour
 				mSetItemGetCount++;
 				break;
 			}
-			mDropItem.Add(inGameInfoDropItems);
+			mDropItem.Add(dropItem);
 		}
 		mNormalItemCountView.text = "x" + mNormaItemGetCount.ToString();
 		mRareItemCountView.text = "x" + mRareItemGetCount.ToString();
 		mEpicItemCountView.text = "x" + mEpicItemGetCount.ToString();
 		mLegendItemCountView.text = "x" + mLegendItemGetCount.ToString();
 		DropItemSort();
-		mNowDropItemRowCount = (int)Mathf.Ceil((float)mDropItem.Count / (float)mMaxColumItemCount);
+		mNowDropItemRowCount = (int)Mathf.Ceil((float)mDropItem.Count / mMaxColumItemCount);
 		if (mDropItem.Count > 0)
 		{
 			mItemWrapContent.onInitializeItem = SetDropItemList;
-			mItemWrapContent.minIndex = ((int)Mathf.Ceil((float)mDropItem.Count / (float)mMaxColumItemCount) - 1) * -1;
+			mItemWrapContent.minIndex = ((int)Mathf.Ceil((float)mDropItem.Count / mMaxColumItemCount) - 1) * -1;
 			mItemWrapContent.maxIndex = 0;
 			mItemWrapContent.SortAlphabetically();
 			mItemWrapContent.WrapContent(true);
@@ -342,47 +342,47 @@ public class UIInGameTempInventoryMng : MonoBehaviour
 
 	public void OnItemSelectComplete()
 	{
-		WWWForm wWWForm = new WWWForm();
-		int num = 0;
+		WWWForm form = new WWWForm();
+		int selectedCount = 0;
 		for (int i = 0; i < mItemList.Count; i++)
 		{
-			UIItemCardMng component = mItemList[i].GetComponent<UIItemCardMng>();
-			if (component.gameObject.activeSelf && component.mItemSelect.activeSelf)
+			UIItemCardMng card = mItemList[i].GetComponent<UIItemCardMng>();
+			if (card.gameObject.activeSelf && card.mItemSelect.activeSelf)
 			{
-				Equipment itemCardInfo = component.GetItemCardInfo();
+				Equipment itemCardInfo = card.GetItemCardInfo();
 				if (itemCardInfo != null)
 				{
-					wWWForm.AddField("get_item_str[]", itemCardInfo.inven_id + ";" + itemCardInfo.id + ";" + itemCardInfo.grade);
-					num++;
+					form.AddField("get_item_str[]", itemCardInfo.inven_id + ";" + itemCardInfo.id + ";" + itemCardInfo.grade);
+					selectedCount++;
 				}
 			}
 		}
-		wWWForm.AddField("game_mode", UserdataContainer.instance.GameCompleteInfo.game_mode);
-		wWWForm.AddField("proc_no", UserdataContainer.instance.GameCompleteInfo.proc_no);
+		form.AddField("game_mode", UserdataContainer.instance.GameCompleteInfo.game_mode);
+		form.AddField("proc_no", UserdataContainer.instance.GameCompleteInfo.proc_no);
 		mUiInGameMng.mUiMng.OnLoading(Constant.LodingMode.ServerConnect, true);
-		NetworkMng.instance.OnServerRequest(Constant.ServerRequestType.GameItemSelect, wWWForm);
+		NetworkMng.instance.OnServerRequest(Constant.ServerRequestType.GameItemSelect, form);
 	}
 
 	public void CheckItemSelectComplete()
 	{
-		int num = 0;
+		int selectedCount = 0;
 		for (int i = 0; i < mItemList.Count; i++)
 		{
-			UIItemCardMng component = mItemList[i].GetComponent<UIItemCardMng>();
-			if (component.gameObject.activeSelf && component.mItemSelect.activeSelf)
+			UIItemCardMng card = mItemList[i].GetComponent<UIItemCardMng>();
+			if (card.gameObject.activeSelf && card.mItemSelect.activeSelf)
 			{
-				Equipment itemCardInfo = component.GetItemCardInfo();
+				Equipment itemCardInfo = card.GetItemCardInfo();
 				if (itemCardInfo != null)
 				{
-					num++;
+					selectedCount++;
 				}
 			}
 		}
-		if (num > mSelectCardMaxCount)
+		if (selectedCount > mSelectCardMaxCount)
 		{
 			mUiInGameMng.mUiMng.OnPopUpOpen(27, Constant.DataEvent.None, Constant.MoneyType.None, 0, 0, 0f);
 		}
-		else if (num == 0)
+		else if (selectedCount == 0)
 		{
 			mUiInGameMng.mUiMng.OnPopUpOpen(28, Constant.DataEvent.None, Constant.MoneyType.None, 0, 0, 0f);
 		}

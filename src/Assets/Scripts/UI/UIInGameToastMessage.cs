@@ -13,7 +13,7 @@ public class UIInGameToastMessage : MonoBehaviour
 
 	public void ShowToastMessage(Constant.ToastMessageType toastMessageType, int level)
 	{
-		base.gameObject.transform.localPosition = new Vector3(800f, 300f, 0f);
+		gameObject.transform.localPosition = new Vector3(800f, 300f, 0f);
 		switch (toastMessageType)
 		{
 		case Constant.ToastMessageType.Portal:
@@ -27,13 +27,13 @@ public class UIInGameToastMessage : MonoBehaviour
 			mToastMessage.text = Constant.LoadLanguageText("UI_InGame_18").Replace("{v1}", (level + 1).ToString());
 			break;
 		}
-		base.gameObject.transform.DOLocalMove(new Vector3(0f, 300f, 0f), 0.8f, true);
+		gameObject.transform.DOLocalMove(new Vector3(0f, 300f, 0f), 0.8f, true);
 		CancelInvoke("EndToastMessage");
 		Invoke("EndToastMessage", 2.5f);
 	}
 
 	private void EndToastMessage()
 	{
-		base.gameObject.transform.DOLocalMove(new Vector3(-800f, 300f, 0f), 0.8f, true);
+		gameObject.transform.DOLocalMove(new Vector3(-800f, 300f, 0f), 0.8f, true);
 	}
 }

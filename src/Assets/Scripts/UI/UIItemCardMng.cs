@@ -89,7 +89,7 @@ public class UIItemCardMng : MonoBehaviour
 			{
 				mItemSelect.SetActive(false);
 			}
-			if (mItemCardInfo.state >= 100 || ((int)mSlotType >= 10 && mSlotType != Constant.EquipState.Inven))
+			if (mItemCardInfo.state >= (int)Constant.EquipState.Inven || ((int)mSlotType >= 10 && mSlotType != Constant.EquipState.Inven))
 			{
 				mItemEquipImg.SetActive(false);
 			}
@@ -173,7 +173,7 @@ public class UIItemCardMng : MonoBehaviour
 		{
 			mItemExist.SetActive(false);
 			mItemEmpty.SetActive(true);
-			if ((int)mSlotType < 100)
+			if (mSlotType < Constant.EquipState.Inven)
 			{
 				if (mSlotType == Constant.EquipState.EquipHead)
 				{
@@ -254,7 +254,7 @@ public class UIItemCardMng : MonoBehaviour
 		}
 		else if (mItemCardInfo != null)
 		{
-			if ((int)mSlotType <= 100)
+			if (mSlotType <= Constant.EquipState.Inven)
 			{
 				if (mUiInventoryMng.GetInventoryMode() == Constant.InventoryMode.ShopMode && mUiInventoryMng.GetInventoryTab() == Constant.InventoryTab.Material)
 				{
@@ -308,7 +308,7 @@ public class UIItemCardMng : MonoBehaviour
 			}
 			else if (mSlotType == Constant.EquipState.RankPopup)
 			{
-				if ((bool)mUiRankPopupMng)
+				if (mUiRankPopupMng)
 				{
 					mUiRankPopupMng.ItemDetailInfo(mItemCardInfo);
 				}

@@ -33,7 +33,7 @@ public class UIItemCompareMng : MonoBehaviour
 
 	public void SetItemInfo(Equipment setBeforeInfo, Equipment setAfterInfo)
 	{
-		bool flag = false;
+		bool btnView = false;
 		Constant.InventoryMode inventoryMode = mUiInventoryMng.GetInventoryMode();
 		mBeforeItemInfo = setBeforeInfo;
 		mAfterItemInfo = setAfterInfo;
@@ -55,17 +55,17 @@ public class UIItemCompareMng : MonoBehaviour
 		if (mBeforeItemInfo != null || inventoryMode == Constant.InventoryMode.ItemEquipMode || inventoryMode == Constant.InventoryMode.ComponuntEquipMode)
 		{
 			mBeforeItemDetailInfo.gameObject.SetActive(true);
-			if ((int)inventoryMode == 0 && MetadataContainer.instance.EquipMetas[mBeforeItemInfo.id].category < 10 && mBeforeItemInfo.identify == 0)
+			if (inventoryMode == Constant.InventoryMode.InventoryMode && MetadataContainer.instance.EquipMetas[mBeforeItemInfo.id].category < 10 && mBeforeItemInfo.identify == 0)
 			{
-				flag = true;
+				btnView = true;
 			}
 			if (inventoryMode == Constant.InventoryMode.ComponuntEquipMode)
 			{
-				mBeforeItemDetailInfo.SetItemDetailInfo(mBeforeItemInfo, mAfterItemInfo, Constant.EquipState.EquipHole, flag);
+				mBeforeItemDetailInfo.SetItemDetailInfo(mBeforeItemInfo, mAfterItemInfo, Constant.EquipState.EquipHole, btnView);
 			}
 			else
 			{
-				mBeforeItemDetailInfo.SetItemDetailInfo(mBeforeItemInfo, mAfterItemInfo, (Constant.EquipState)(flag ? 200 : 1), flag);
+				mBeforeItemDetailInfo.SetItemDetailInfo(mBeforeItemInfo, mAfterItemInfo, btnView ? Constant.EquipState.Temp : Constant.EquipState.EquipHead, btnView);
 			}
 		}
 		else if (inventoryMode == Constant.InventoryMode.ShopMode)
@@ -97,7 +97,7 @@ public class UIItemCompareMng : MonoBehaviour
 	public void OnItemQuickEquip()
 	{
 		Equipment setItemCardInfo = new Equipment();
-		Equipment setItemCardInfo2 = new Equipment();
+		Equipment necklaceCardInfo = new Equipment();
 		Constant.EquipState setSlotType = (Constant.EquipState)MetadataContainer.instance.EquipMetas[mBeforeItemInfo.id].category;
 		switch (MetadataContainer.instance.EquipMetas[mBeforeItemInfo.id].category)
 		{
@@ -120,10 +120,10 @@ public class UIItemCompareMng : MonoBehaviour
 			setItemCardInfo = mUiInventoryMng.mEquipRing.GetComponent<UIItemCardMng>().GetItemCardInfo();
 			if (setItemCardInfo != null)
 			{
-				setItemCardInfo2 = mUiInventoryMng.mEquipNecklace.GetComponent<UIItemCardMng>().GetItemCardInfo();
-				if (setItemCardInfo2 == null)
+				necklaceCardInfo = mUiInventoryMng.mEquipNecklace.GetComponent<UIItemCardMng>().GetItemCardInfo();
+				if (necklaceCardInfo == null)
 				{
-					setItemCardInfo = setItemCardInfo2;
+					setItemCardInfo = necklaceCardInfo;
 					setSlotType = Constant.EquipState.EquipNecklace;
 				}
 			}
@@ -168,16 +168,16 @@ public class UIItemCompareMng : MonoBehaviour
 
 	public void OnComponuntRemoveProc()
 	{
-		WWWForm wWWForm = new WWWForm();
-		wWWForm.AddField("inven_no", mBeforeItemInfo.inven_id);
+		WWWForm form = new WWWForm();
+		form.AddField("inven_no", mBeforeItemInfo.inven_id);
 		mUiInventoryMng.mUiMng.OnLoading(Constant.LodingMode.Loding, true);
-		NetworkMng.instance.OnServerRequest(Constant.ServerRequestType.ComponuntRemove, wWWForm);
+		NetworkMng.instance.OnServerRequest(Constant.ServerRequestType.ComponuntRemove, form);
 	}
 
 	public void OnItemCompare()
 	{
 		Equipment setItemCardInfo = new Equipment();
-		Constant.EquipState constant = (Constant.EquipState)MetadataContainer.instance.EquipMetas[mBeforeItemInfo.id].category;
+		Constant.EquipState setSlotType = (Constant.EquipState)MetadataContainer.instance.EquipMetas[mBeforeItemInfo.id].category;
 		switch (MetadataContainer.instance.EquipMetas[mBeforeItemInfo.id].category)
 		{
 		case 1:
@@ -207,6 +207,6 @@ public class UIItemCompareMng : MonoBehaviour
 		}
 		SetWindowAceive(false);
 		SoundMng.instance.PlayEfx(Constant.SoundType.UIButton);
-		mUiInventoryMng.OnEquipItemChange(setItemCardInfo, constant);
+		mUiInventoryMng.OnEquipItemChange(setItemCardInfo, setSlotType);
 	}
 }
