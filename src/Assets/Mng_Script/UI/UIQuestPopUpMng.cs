@@ -131,7 +131,7 @@ public class UIQuestPopUpMng : MonoBehaviour {
         int RowCnt = mItemDefaultRowCount;
 
         // 항목이 서로 다르기 때문에 초기화 루틴을 따로 둔다.
-        mQuestWarpContent.onInitializeItem = SetMailItems;
+        mQuestWarpContent.onInitializeItem = SetQuestItems;
 
         // 미리 항목을 추가해준다.
         mItemNowRowCount = RowCnt;
@@ -170,7 +170,7 @@ public class UIQuestPopUpMng : MonoBehaviour {
     /// <param name="realIndex">실제 Item의 순서 index 값 ( Hierarchy 위의 순서로 보면 됨 ) 
     ///                         절대 값”: 이 값을 빼야 0부터 표시된다. 
     ///                         리스트의 경우 0부터 시작하면서 절대값( 음수에서 양수로 바꾸는 작업)을 해야 한다. >>>> mathf absolute 함수 사용</param>
-    void SetMailItems(GameObject itemObj, int wrapIndex, int realIndex)
+    void SetQuestItems(GameObject itemObj, int wrapIndex, int realIndex)
     {
         // 팝업 씬에서는 넘어오는 index 값이 이상함.
         int realFloor = Mathf.Abs(realIndex);

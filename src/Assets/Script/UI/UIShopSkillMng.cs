@@ -580,7 +580,7 @@ public class UIShopSkillMng : MonoBehaviour, IObserver{
 				levelUpValue = Constant.SKILL_DEFAULT_VALUE2[mSelectSkillArrayId] + (Constant.SKILL_GROWTH_VALUE2[mSelectSkillArrayId] * (tmpUserSkillInfo.skill_level + 1));
 			}
 
-			mBeforeExplain.text = Constant.LoadLanguageText("UI_Skill_" + (mSelectSkillArrayId + 1).ToString()).ToString().Replace("{v1}",currentMpCost.ToString()).Replace("{v2}",currentValue.ToString());
+			mBeforeExplain.text = Constant.LoadLanguageText("UI_Skill_" + (mSelectSkillArrayId + 1).ToString()).Replace("{v1}",currentMpCost.ToString()).Replace("{v2}",currentValue.ToString());
 
 			if(tmpUserSkillInfo.skill_level >= tmpUserSkillInfo.skill_max_level)
 			{
@@ -588,7 +588,7 @@ public class UIShopSkillMng : MonoBehaviour, IObserver{
 			}
 			else
 			{
-				mAfterExplain.text = Constant.LoadLanguageText("UI_Skill_" + (mSelectSkillArrayId + 1).ToString()).ToString().Replace("{v1}",levelUpMpCost.ToString()).Replace("{v2}",levelUpValue.ToString());
+				mAfterExplain.text = Constant.LoadLanguageText("UI_Skill_" + (mSelectSkillArrayId + 1).ToString()).Replace("{v1}",levelUpMpCost.ToString()).Replace("{v2}",levelUpValue.ToString());
 			}
 		}
 		else

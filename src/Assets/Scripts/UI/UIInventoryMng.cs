@@ -724,58 +724,58 @@ public class UIInventoryMng : MonoBehaviour
         int childNum = 0;
         UIItemCardMng mRefreshCard;
 
-        List<int> itemType = new List<int>();
+        List<int> tabItemDB = new List<int>();
 
         switch (mInventoryTab)
         {
             case Constant.InventoryTab.All:
-                itemType = mAllInventoryDB;
+                tabItemDB = mAllInventoryDB;
                 break;
             case Constant.InventoryTab.Weapons:
-                itemType = mWeaponInventoryDB;
+                tabItemDB = mWeaponInventoryDB;
                 break;
             case Constant.InventoryTab.Armors:
-                itemType = mArmorInventoryDB;
+                tabItemDB = mArmorInventoryDB;
                 break;
             case Constant.InventoryTab.Accessorys:
-                itemType = mAcceInventoryDB;
+                tabItemDB = mAcceInventoryDB;
                 break;
             case Constant.InventoryTab.Materials:
-                itemType = mMaterialInventoryDB;
+                tabItemDB = mMaterialInventoryDB;
                 break;
             case Constant.InventoryTab.Head:
-                itemType = mHeadItemDB;
+                tabItemDB = mHeadItemDB;
                 break;
             case Constant.InventoryTab.Chest:
-                itemType = mChestItemDB;
+                tabItemDB = mChestItemDB;
                 break;
             case Constant.InventoryTab.Hands:
-                itemType = mHandsItemDB;
+                tabItemDB = mHandsItemDB;
                 break;
             case Constant.InventoryTab.Legs:
-                itemType = mLegsItemDB;
+                tabItemDB = mLegsItemDB;
                 break;
             case Constant.InventoryTab.Necklace:
-                itemType = mNecklaceItemDB;
+                tabItemDB = mNecklaceItemDB;
                 break;
             case Constant.InventoryTab.Ring:
-                itemType = mRingItemDB;
+                tabItemDB = mRingItemDB;
                 break;
             case Constant.InventoryTab.Component:
-                itemType = mComponentItemDB;
+                tabItemDB = mComponentItemDB;
                 break;
             case Constant.InventoryTab.Material:
-                itemType = mMaterialItemDB;
+                tabItemDB = mMaterialItemDB;
                 break;
             case Constant.InventoryTab.Equips:
-                itemType = mEquipItemDB;
+                tabItemDB = mEquipItemDB;
                 break;
             case Constant.InventoryTab.Identifys:
-                itemType = mIdentifySelectDB;
+                tabItemDB = mIdentifySelectDB;
                 break;
 
             case Constant.InventoryTab.NonEquipItem:
-                itemType = mNonEquipItemDB;
+                tabItemDB = mNonEquipItemDB;
                 break;
         }
 
@@ -784,23 +784,23 @@ public class UIInventoryMng : MonoBehaviour
         for (int i = rangeMax - mItemDefaultColumCount; i < rangeMax; i++)
         {
             mRefreshCard = itemCardObj.transform.GetChild(childNum).gameObject.GetComponent<UIItemCardMng>();
-            if (i < itemType.Count)
+            if (i < tabItemDB.Count)
             {
-                mRefreshCard.ChangeItemCardInfo(mPlayerInventoryDB[itemType[i]]);
+                mRefreshCard.ChangeItemCardInfo(mPlayerInventoryDB[tabItemDB[i]]);
                 mRefreshCard.OnItemCardDeSelect();
                 mRefreshCard.gameObject.SetActive(true);
                 if (mInventoryMode == Constant.InventoryMode.DecompositionMode)
                 {
                     if (mDecompositionInfo.Count > 0)
                     {
-                        if (mDecompositionInfo.Contains(mPlayerInventoryDB[itemType[i]].inven_id))
+                        if (mDecompositionInfo.Contains(mPlayerInventoryDB[tabItemDB[i]].inven_id))
                         {
                             mRefreshCard.OnItemCardSelect();
                         }
                     }
                 }
                 else
-                if (mSelectItemArrayIndex >= 0 && mPlayerInventoryDB[itemType[i]].inven_id == mPlayerInventoryDB[mSelectItemArrayIndex].inven_id)
+                if (mSelectItemArrayIndex >= 0 && mPlayerInventoryDB[tabItemDB[i]].inven_id == mPlayerInventoryDB[mSelectItemArrayIndex].inven_id)
                 {
                     mRefreshCard.OnItemCardSelect();
                 }

@@ -112,7 +112,7 @@ public class UIItemDetailInfoMng : MonoBehaviour
     {
         int battlePoint = 0;
 
-        Color battlePointColor = new Color();
+        Color gradeColor = new Color();
 
         ItemOptionInfo targetItemValue;
         List<ItemOptionInfo> targetOption = new List<ItemOptionInfo>();
@@ -204,24 +204,24 @@ public class UIItemDetailInfoMng : MonoBehaviour
             switch (mItemInfo.grade)
             {
                 case 0:
-                    battlePointColor = new Color(1f, 1f, 1f);
+                    gradeColor = new Color(1f, 1f, 1f);
                     break;
                 case 1:
-                    battlePointColor = new Color(0.78f, 0.78f, 0f);
+                    gradeColor = new Color(0.78f, 0.78f, 0f);
                     break;
                 case 2:
-                    battlePointColor = new Color(0.78f, 0f, 0.78f);
+                    gradeColor = new Color(0.78f, 0f, 0.78f);
                     break;
                 case 3:
-                    battlePointColor = new Color(0.78f, 0.3f, 0f);
+                    gradeColor = new Color(0.78f, 0.3f, 0f);
                     break;
                 case 4:
-                    battlePointColor = new Color(0f, 0.78f, 0.05f);
+                    gradeColor = new Color(0f, 0.78f, 0.05f);
                     break;
             }
-            mItemGradeText.color = battlePointColor;
+            mItemGradeText.color = gradeColor;
 
-            mItemName.color = battlePointColor;
+            mItemName.color = gradeColor;
 
             if (mItemInfo.level > 0 && mItemInfo.item_type < 10)
             {
@@ -503,81 +503,81 @@ public class UIItemDetailInfoMng : MonoBehaviour
 
     int BattlePointCalculator(int optNumber, float optValue)
     {
-        float organon = 0;
+        float bpWeight = 0;
         int resultBp = 0;
         switch (optNumber)
         {
             case 1:
-                organon = 0.2f;
+                bpWeight = 0.2f;
                 break;
             case 2:
-                organon = 0.1f;
+                bpWeight = 0.1f;
                 break;
             case 3:
-                organon = 1.0f;
+                bpWeight = 1.0f;
                 break;
             case 4:
-                organon = 0.8f;
+                bpWeight = 0.8f;
                 break;
             case 5:
-                organon = 0.8f;
+                bpWeight = 0.8f;
                 break;
             case 6:
-                organon = 0.6f;
+                bpWeight = 0.6f;
                 break;
             case 7:
-                organon = 5.0f;
+                bpWeight = 5.0f;
                 break;
             case 8:
-                organon = 0f;
+                bpWeight = 0f;
                 break;
             case 9:
-                organon = 3.0f;
+                bpWeight = 3.0f;
                 break;
             case 10:
-                organon = 2.0f;
+                bpWeight = 2.0f;
                 break;
             case 11:
-                organon = 1.5f;
+                bpWeight = 1.5f;
                 break;
             case 12:
-                organon = 1.5f;
+                bpWeight = 1.5f;
                 break;
             case 13:
-                organon = 1.0f;
+                bpWeight = 1.0f;
                 break;
             case 14:
-                organon = 1.0f;
+                bpWeight = 1.0f;
                 break;
             case 15:
-                organon = 5.0f;
+                bpWeight = 5.0f;
                 break;
             case 16:
-                organon = 2.0f;
+                bpWeight = 2.0f;
                 break;
             case 17:
-                organon = 2.0f;
+                bpWeight = 2.0f;
                 break;
             case 18:
-                organon = 5.0f;
+                bpWeight = 5.0f;
                 break;
             case 19:
-                organon = 1.0f;
+                bpWeight = 1.0f;
                 break;
             case 20:
-                organon = 0.5f;
+                bpWeight = 0.5f;
                 break;
             case 21:
-                organon = 0.0f;
+                bpWeight = 0.0f;
                 break;
             case 22:
-                organon = 0.0f;
+                bpWeight = 0.0f;
                 break;
             case 23:
-                organon = 10.0f;
+                bpWeight = 10.0f;
                 break;
             case 24:
-                organon = 10.0f;
+                bpWeight = 10.0f;
                 break;
             default:
                 break;
@@ -605,7 +605,7 @@ public class UIItemDetailInfoMng : MonoBehaviour
                 break;
         }
 
-        resultBp = (int)Mathf.Round(organon * optValue);
+        resultBp = (int)Mathf.Round(bpWeight * optValue);
         return resultBp;
     }
 }

@@ -66,17 +66,17 @@ public class UIStageChoiceItemMng : MonoBehaviour
 
     public void OnGameStartProc()
     {
-        int num = 0;
+        int itemCount = 0;
         for (int i = 0; i < UserdataContainer.instance.Equip.Count; i++)
         {
             if (UserdataContainer.instance.Equip[i].state > 0)
             {
-                num++;
+                itemCount++;
             }
         }
         if (UserdataContainer.instance.PlayerInfo.play_chapter >= mStageChoiceInfo.stage_no)
         {
-            if (UserdataContainer.instance.PlayerInfo.max_inven >= num)
+            if (UserdataContainer.instance.PlayerInfo.max_inven >= itemCount)
             {
                 mUiStageChoicePopupMng.mUiMainLobbyMng.OnInGameSetting(mStageChoiceInfo.stage_no, 0);
             }

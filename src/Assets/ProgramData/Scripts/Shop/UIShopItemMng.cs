@@ -72,8 +72,8 @@ public class UIShopItemMng : MonoBehaviour
 			if (mShopItemList.Count > 0) {
 			
 
-				TimeSpan tse2 = new TimeSpan (0, 0, 0, mShopItemList [0].shop_table_left_time);
-				if (DateTime.Now > mShopItemList [0].now_time.Add (tse2)) {
+				TimeSpan leftTime = new TimeSpan (0, 0, 0, mShopItemList [0].shop_table_left_time);
+				if (DateTime.Now > mShopItemList [0].now_time.Add (leftTime)) {
 					GetShopInfo ();
 				}
 			}

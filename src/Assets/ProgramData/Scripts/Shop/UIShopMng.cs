@@ -287,7 +287,7 @@ public class UIShopMng : MonoBehaviour {
 
 	public void OnTalk()
 	{
-		int nRandomValue = (int)(Random.Range(1, 5));
+		int nRandomValue = Random.Range(1, 5);
 		switch (mShopMode)
 		{
 			case Constant.ShopMode.MagicEnchantMode:

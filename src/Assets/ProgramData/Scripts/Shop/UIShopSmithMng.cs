@@ -277,7 +277,7 @@ public class UIShopSmithMng : MonoBehaviour, IObserver
         }
         else
         {
-            int num = 0;
+            int materialCount = 0;
             WWWForm fm = new WWWForm();
             if (UserdataContainer.instance.PlayerInfo.gold < mItemUpgradeAmount)
             {
@@ -290,27 +290,27 @@ public class UIShopSmithMng : MonoBehaviour, IObserver
                 if (mMaterialSlot1.GetItemCardInfo() != null)
                 {
                     fm.AddField("m_inven_no_1", mMaterialSlot1.GetInvenId());
-                    num++;
+                    materialCount++;
                 }
                 if (mMaterialSlot2.GetItemCardInfo() != null)
                 {
                     fm.AddField("m_inven_no_2", mMaterialSlot2.GetInvenId());
-                    num++;
+                    materialCount++;
                 }
                 if (mMaterialSlot3.GetItemCardInfo() != null)
                 {
                     fm.AddField("m_inven_no_3", mMaterialSlot3.GetInvenId());
-                    num++;
+                    materialCount++;
                 }
                 if (mMaterialSlot4.GetItemCardInfo() != null)
                 {
                     fm.AddField("m_inven_no_4", mMaterialSlot4.GetInvenId());
-                    num++;
+                    materialCount++;
                 }
                 if (mMaterialSlot5.GetItemCardInfo() != null)
                 {
                     fm.AddField("m_inven_no_5", mMaterialSlot5.GetInvenId());
-                    num++;
+                    materialCount++;
                 }
                 DataMng.instance.AddObserver(this);
                 mUiShopMng.mUiMng.OnLoading(Constant.LodingMode.ServerConnect, true);
@@ -343,7 +343,7 @@ public class UIShopSmithMng : MonoBehaviour, IObserver
     /// </summary>
     public void MaterialSelect(List<int> materialList)
     {
-        int num = 0;
+        int materialCount = 0;
         mMaterialSlot1.SetItemCardInfo(null, Constant.EquipState.ShopMaterialSlot);
         mMaterialSlot2.SetItemCardInfo(null, Constant.EquipState.ShopMaterialSlot);
         mMaterialSlot3.SetItemCardInfo(null, Constant.EquipState.ShopMaterialSlot);
@@ -372,20 +372,20 @@ public class UIShopSmithMng : MonoBehaviour, IObserver
                         mMaterialSlot5.SetItemCardInfo(UserdataContainer.instance.Equip[materialList[i]], Constant.EquipState.ShopMaterialSlot);
                         break;
                 }
-                num++;
+                materialCount++;
             }
         }
         if (mSelectitemInfo != null)
         {
             if (mSelectitemInfo.level == 0)
             {
-                mUpgradeAmount.text = (100 + (100 * num)).ToString();
-                mItemUpgradeAmount = 100 + (100 * num);
+                mUpgradeAmount.text = (100 + (100 * materialCount)).ToString();
+                mItemUpgradeAmount = 100 + (100 * materialCount);
             }
             else
             {
-                mUpgradeAmount.text = ((mSelectitemInfo.level * 100) + (mSelectitemInfo.level * 100 * num)).ToString();
-                mItemUpgradeAmount = (mSelectitemInfo.level * 100) + (mSelectitemInfo.level * 100 * num);
+                mUpgradeAmount.text = ((mSelectitemInfo.level * 100) + (mSelectitemInfo.level * 100 * materialCount)).ToString();
+                mItemUpgradeAmount = (mSelectitemInfo.level * 100) + (mSelectitemInfo.level * 100 * materialCount);
             }
         }
     }
