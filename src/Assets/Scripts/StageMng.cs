@@ -160,7 +160,7 @@ public class StageMng : MonoBehaviour, IObserver
 
     void initDifficulty()
     {
-        MonsterMinId = (mStageNum - (mStageCycle * 40) - 1) * 8 + 1;
+        MonsterMinId = (mStageNum - (mStageCycle * mOneCycle) - 1) * 8 + 1;
 
         mMonsterMaxId = MonsterMinId + 7;
 

@@ -304,17 +304,17 @@ public class StuffCtrl : MonoBehaviour, IAction, IObserver
 
         if (skeleton != null)
         {
-            foreach (var A in skeleton.data.Animations)
+            foreach (var anim in skeleton.data.Animations)
             {
-                if (A.name.Equals(IDLE_ANIMATION))
+                if (anim.name.Equals(IDLE_ANIMATION))
                 {
                     spineAnimationState.SetAnimation(0, IDLE_ANIMATION, true);
                 }
-                else if (A.name.Equals(SLEEP_ANIMATION))
+                else if (anim.name.Equals(SLEEP_ANIMATION))
                 {
                     spineAnimationState.SetAnimation(0, SLEEP_ANIMATION, true);
                 }
-                else if (A.name.Equals(SLEEP_ANIMATION + "2"))
+                else if (anim.name.Equals(SLEEP_ANIMATION + "2"))
                 {
                     spineAnimationState.SetAnimation(0, SLEEP_ANIMATION + "2", true);
                 }

@@ -173,18 +173,18 @@ public class AnotherSkinCtrl : MonoBehaviour
     /// <param name="userEquipList"></param>
     private void ApplyAnimation(List<Equipment> userEquipList)
     {
-        int availableState = 0;
+        int twoHandCount = 0;
         Equipment eqRight = null;
         foreach (Equipment equip in userEquipList)
         {
 			if (equip.state < 100) {
 				if (equip.state.Equals (8)) {
 					eqRight = equip;
-					availableState++;
+					twoHandCount++;
 				} 
 				else if (equip.state.Equals (9) && 
 					MetadataContainer.instance.EquipMetas [equip.id].type.Equals (1)) {
-					availableState++;
+					twoHandCount++;
 				}
 			}
                 
@@ -196,7 +196,7 @@ public class AnotherSkinCtrl : MonoBehaviour
 			mAttack2Anim = "Attack2_Fist";
 			Debug.Log ("Changed Anim - " + mIdleAnim + "," + mWalkAnim + "," + mAttack1Anim);
 		} else {
-			if (availableState == 2) {
+			if (twoHandCount == 2) {
 				mIdleAnim = "Idle_AllHand";
 				mWalkAnim = "Walk_AllHand";
 				mAttack1Anim = "Attack1_AllHand";

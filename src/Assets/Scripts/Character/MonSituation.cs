@@ -6,7 +6,7 @@ public class MonSituation
     private Transform colliderTrans;
     private IAction[] scriptList;
 
-    private Vector3 mVec2Zero = new Vector3(0f,0f,0f);
+    private Vector3 mZeroPos = new Vector3(0f,0f,0f);
     public void Regist(Transform collisionTrans, string tag, Vector2 pos, IAction[] scriptList)
     {
         this.tag = tag;
@@ -23,7 +23,7 @@ public class MonSituation
     public void Clear()
     {
         tag = string.Empty;
-        position = mVec2Zero;
+        position = mZeroPos;
         colliderTrans = null;
         scriptList = null;
     }

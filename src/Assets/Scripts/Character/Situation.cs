@@ -6,7 +6,7 @@ public class Situation
     private Vector3 parentPosition;
     private Vector3 position;
     private IAction[] scriptList;
-    private Vector3 mVec2Zero = new Vector3(0f, 0f, 0f);
+    private Vector3 mZeroPos = new Vector3(0f, 0f, 0f);
 
     public void Regist(Vector2 parentPos, string tag, Vector2 pos, IAction[] scriptList)
     {
@@ -23,7 +23,7 @@ public class Situation
 	private void Clear()
 	{
         this.tag = string.Empty;
-        this.position = mVec2Zero;
+        this.position = mZeroPos;
         this.scriptList = null;
     }
 
@@ -33,7 +33,7 @@ public class Situation
 	}
 	public void ClearOldPosition(Vector3 targetPos)
 	{
-		if (!targetPos.Equals (mVec2Zero) && targetPos.y <= position.y)
+		if (!targetPos.Equals (mZeroPos) && targetPos.y <= position.y)
         {
 			Clear ();
 		}

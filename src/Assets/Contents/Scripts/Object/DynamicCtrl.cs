@@ -12,8 +12,8 @@ public class DynamicCtrl : MonoBehaviour {
   }
 
   void OnTriggerEnter2D(Collider2D col) {
-    Constant.Tags tag = (Constant.Tags)System.Enum.Parse(typeof(Constant.Tags), col.tag, true);
-    switch (tag) {
+    Constant.Tags tagValue = (Constant.Tags)System.Enum.Parse(typeof(Constant.Tags), col.tag, true);
+    switch (tagValue) {
       case Constant.Tags.Tile:
         if (col.gameObject.GetComponentInChildren<StuffPointCtrl>() == null &&
           col.gameObject.GetComponentInChildren<MonPointCtrl>() == null) {

@@ -128,17 +128,17 @@ public class MonCtrl : MonoBehaviour, IObserver, IAction
         this.skeleton = skeletonAnimation.Skeleton;
 		
 		mAttackCount = 1;
-		bool exceptStun = false;
-		foreach (Spine.Animation i in this.skeleton.data.Animations) {
-			if (i.name.Equals ("Attack2")) {
+		bool hasStunAnimation = false;
+		foreach (Spine.Animation anim in this.skeleton.data.Animations) {
+			if (anim.name.Equals ("Attack2")) {
 				mAttackCount++;
-			} else if (i.name.Equals ("Attack3")) {
+			} else if (anim.name.Equals ("Attack3")) {
 				mAttackCount++;
-			} else if (i.name.Equals ("Stuned")) {
-				exceptStun = true;
+			} else if (anim.name.Equals ("Stuned")) {
+				hasStunAnimation = true;
 			}
 		}
-		if (!exceptStun) {
+		if (!hasStunAnimation) {
 			mStunAnimation = MonCtrl.IDLE_ANIMATION;
 		}
 		ATTACK_ANIMATION = new string[mAttackCount];
@@ -323,7 +323,7 @@ public class MonCtrl : MonoBehaviour, IObserver, IAction
 		}
 
 		if (this.skeleton != null) {
-			this.skeleton.SetColor (mFadeColor [(int)( 5 )]);
+			this.skeleton.SetColor (mFadeColor [5]);
 		}
 		blinkRecover ();
 		
@@ -390,7 +390,7 @@ public class MonCtrl : MonoBehaviour, IObserver, IAction
 		} else if ((action & ActionType.Reflect) == ActionType.Reflect) {
 			prepareHurt (action, data);
 		} else {
-			switch ((ActionType)action) {
+			switch (action) {
 			case ActionType.SkillSmash :
 				prepareHurt (action, data);
 				break;
@@ -802,7 +802,7 @@ public class MonCtrl : MonoBehaviour, IObserver, IAction
 				// bleeding
 				if ((action & ActionType.Bleeding) == ActionType.Bleeding) {
 					mHurtStr = "BLEED";
-					float ddmVal = (float)damage * 0.1f;
+					float ddmVal = damage * 0.1f;
 					if( ddmVal < 1 )
 						ddmVal = 1;
 

@@ -1236,7 +1236,7 @@ public class PlayerCtrl : MonoBehaviour, IObserver, IAction{
 			break;
 		case Constant.EventRewardType.GiveHp:
 			SoundMng.instance.PlayEfx(Constant.SoundType.RewardNegative);
-			hurtReaction((int) DataMng.instance.GetHp()/2);
+			hurtReaction(DataMng.instance.GetHp()/2);
 			break;
 		case Constant.EventRewardType.TakeMp:
 			SoundMng.instance.PlayEfx(Constant.SoundType.RewardPositive);
@@ -1258,16 +1258,16 @@ public class PlayerCtrl : MonoBehaviour, IObserver, IAction{
 		case Constant.EventRewardType.Bleeding:
 			SoundMng.instance.PlayEfx(Constant.SoundType.RewardNegative);
 			mHurtStr = "BLEED";
-			float damage0 = DataMng.instance.GetPlayerOptions()[(int)Constant.Options.MaxHp]*0.05f;
-			if (damage0 < 1) damage0 = 1;
+			float bleedDmg = DataMng.instance.GetPlayerOptions()[(int)Constant.Options.MaxHp]*0.05f;
+			if (bleedDmg < 1) bleedDmg = 1;
 			if (mBleedCoroutine == null) {
 				StageMng.instance.PlayerUI.OnActiveBuff(Constant.BuffInfo.Bleeding,3.0f);
-				mBleedCoroutine = StartCoroutine( bleeding((int)damage0, 6) );
+				mBleedCoroutine = StartCoroutine( bleeding((int)bleedDmg, 6) );
 			}
 			else {
 				StopCoroutine(mBleedCoroutine);
 				StageMng.instance.PlayerUI.OnActiveBuff(Constant.BuffInfo.Bleeding,3.0f);
-				mBleedCoroutine = StartCoroutine( bleeding((int)damage0, 6) );
+				mBleedCoroutine = StartCoroutine( bleeding((int)bleedDmg, 6) );
 			}
 			break;
 		}
@@ -1555,7 +1555,7 @@ public class PlayerCtrl : MonoBehaviour, IObserver, IAction{
 			mWeaponSkinName = "AllHand";
 		}else {
 			string[] outStr;
-			outStr = ((string)MetadataContainer.instance.EquipMetas[weapon.id].img_name).Split('_');
+			outStr = MetadataContainer.instance.EquipMetas[weapon.id].img_name.Split('_');
 			if (outStr != null) {
 				mWeaponSkinName = outStr[0];
 			}
@@ -1564,14 +1564,14 @@ public class PlayerCtrl : MonoBehaviour, IObserver, IAction{
 		mIdleAnim = IDLE+mWeaponSkinName;
 		mWalkAnim = WALK+mWeaponSkinName;
 		if (mEquipSkillInfo[0] != null) {
-			mSkillAnim[0] = SKILL+(int)mEquipSkillInfo[0].skill_no+"_"+mWeaponSkinName;
+			mSkillAnim[0] = SKILL+mEquipSkillInfo[0].skill_no+"_"+mWeaponSkinName;
 		}
 		else {
 			mSkillAnim[0] = IDLE+mWeaponSkinName;
 		}
 
 		if (mEquipSkillInfo[1] != null) {
-			mSkillAnim[1] = SKILL+(int)mEquipSkillInfo[1].skill_no+"_"+mWeaponSkinName;
+			mSkillAnim[1] = SKILL+mEquipSkillInfo[1].skill_no+"_"+mWeaponSkinName;
 		} else {
 			mSkillAnim[1] = IDLE+mWeaponSkinName;
 		}
